@@ -36,6 +36,9 @@ namespace TrajectoryViewer.Model
 
             HasStage = other.HasStage;
             Mode = other.Mode;
+            ScanheadCount = other.ScanheadCount;
+            ZAxis = other.ZAxis;
+            DebugFile = other.DebugFile;
 
             StageDelay = other.StageDelay;
             StageDelayOffset = other.StageDelayOffset;

@@ -28,6 +28,10 @@ namespace TrajectoryViewer.Model
         /// instances. Records must be converted in stream order for the toggle to be right.
         /// </summary>
         private static bool _lastToggle;
+        /// <summary>
+        /// Starts the next file with the laser off.
+        /// </summary>
+        public static void ResetLaserState() { _lastToggle = false; }
         ulong Index;
 
 

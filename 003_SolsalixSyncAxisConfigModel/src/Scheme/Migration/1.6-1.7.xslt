@@ -1,0 +1,13 @@
+<?xml version="1.0" encoding="utf-8"?>
+<!-- Migrates a configuration from version 1.6 to 1.7: copies the document and sets the version. -->
+<xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform" xmlns:cfg="syncAXIS">
+  <xsl:template match="@* | node()">
+    <xsl:copy>
+      <xsl:apply-templates select="@* | node()"/>
+    </xsl:copy>
+  </xsl:template>
+
+  <xsl:template match="/cfg:Configuration/@Version">
+    <xsl:attribute name="Version">1.7</xsl:attribute>
+  </xsl:template>
+</xsl:stylesheet>
