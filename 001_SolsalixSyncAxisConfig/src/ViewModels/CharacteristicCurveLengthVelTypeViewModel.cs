@@ -48,6 +48,17 @@ namespace Solsalix.SyncAxisConfig.ViewModels
         #region DataPoint
         ObservableCollectionEx<DataPointLengthVelTypeViewModel> dataPoint;
 
+        public CharacteristicCurveLengthVelTypeViewModel(CharacteristicCurveLengthVelType model,int hierarchyLevel):base(hierarchyLevel)
+        {
+            this.model=model ?? new CharacteristicCurveLengthVelType();
+            dataPoint=new ObservableCollectionEx<DataPointLengthVelTypeViewModel>();
+            dataPoint.CollectionChanged+=DataPoint_CollectionChanged;
+            dataPoint.ItemChanged+=DataPoint_ItemChanged;
+            Undo();
+            AddNew();
+            this.model.PropertyChanged+=Item_PropertyChanged;
+        }
+
         private void DataPoint_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
             UpdateChart();
@@ -80,7 +91,7 @@ namespace Solsalix.SyncAxisConfig.ViewModels
 
         private void ValidateDataPoints()
         {
-            Chart.IsValid=dataPoint.Count != 2;
+            Chart.IsValid=dataPoint.Count(x=>x.IsSpecified)>=2;
             // Each fully filled row is checked against the row before it. For example, lengths 1,
             // 2, 3 with velocities 100, 80, 80 pass. Lengths 2 then 2 fail, and so do velocities
             // 80 then 90.

@@ -21,6 +21,18 @@ namespace Solsalix.SyncAxisConfig.ViewModels
         private ChartViewModel chart;
         private CharacteristicCurveRadiusFactorType model;
         private ObservableCollectionEx<RadiusFactorTypeDataPointViewModel> dataPoint;
+
+        public CharacteristicCurveRadiusFactorTypeViewModel(CharacteristicCurveRadiusFactorType model, int hierarchyLevel) : base(hierarchyLevel)
+        {
+            this.model = model ?? new CharacteristicCurveRadiusFactorType();
+            this.dataPoint = new ObservableCollectionEx<RadiusFactorTypeDataPointViewModel>();
+            this.dataPoint.CollectionChanged += DataPoint_CollectionChanged;
+            this.dataPoint.ItemChanged += DataPoint_ItemChanged;
+            Undo();
+            AddNew();
+            this.model.PropertyChanged += Item_PropertyChanged;
+        }
+
         private void DataPoint_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             UpdateChart();

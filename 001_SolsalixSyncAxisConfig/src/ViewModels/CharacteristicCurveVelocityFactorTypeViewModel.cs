@@ -20,6 +20,17 @@ namespace Solsalix.SyncAxisConfig.ViewModels
         private CharacteristicCurveVelocityFactorType model;
         private ObservableCollectionEx<VelocityFactorTypeDataPointViewModel> dataPoint;
 
+        public CharacteristicCurveVelocityFactorTypeViewModel(CharacteristicCurveVelocityFactorType model, int hierarchyLevel) : base(hierarchyLevel)
+        {
+            this.model = model ?? new CharacteristicCurveVelocityFactorType();
+            dataPoint = new ObservableCollectionEx<VelocityFactorTypeDataPointViewModel>();
+            dataPoint.CollectionChanged += DataPoint_CollectionChanged;
+            dataPoint.ItemChanged += DataPoint_ItemChanged;
+            Undo();
+            AddNew();
+            this.model.PropertyChanged += DataPoint_PropertyChanged;
+        }
+
         private void DataPoint_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             UpdateChart();
@@ -153,7 +164,7 @@ namespace Solsalix.SyncAxisConfig.ViewModels
             }
         }
 
-        private RelayCommand editPointsCommand = null;
+        private RelayCommand editPointsCommand;
         /// <summary>
         /// Gets the EditPointsCommand command.
         /// </summary>

@@ -29,6 +29,31 @@ namespace Solsalix.SyncAxisConfig.ViewModels
 
 		#region Constructor
 
+		public RtcCommandSeqTypeViewModel(Entities.RtcCommandSeqType model, string objectPath, int hierarchyLevel)
+			: base(objectPath, hierarchyLevel)
+		{
+			this.model = model ?? new Entities.RtcCommandSeqType();
+			commandSequence = new ObservableCollectionEx();
+			// Replays the stored commands in order, each through the Add method of its element name.
+			for (int i = 0; i < (this.model.Items ?? new object[0]).Length; i++)
+			{
+				switch (this.model.ItemsElementName[i])
+				{
+					case Entities.ItemsChoiceType.Delay: AddDelay((Entities.Duration)this.model.Items[i]); break;
+					case Entities.ItemsChoiceType.SetLaserPinOut: AddSetLaserPinOut((Entities.LaserPinOutType)this.model.Items[i]); break;
+					case Entities.ItemsChoiceType.SetAnalogOut1: AddSetAnalogOut1((Entities.AnalogOutType)this.model.Items[i]); break;
+					case Entities.ItemsChoiceType.SetAnalogOut2: AddSetAnalogOut2((Entities.AnalogOutType)this.model.Items[i]); break;
+					case Entities.ItemsChoiceType.SetExt1DigitalOut: AddSetExt1DigitalOut((Entities.DigitalOutType)this.model.Items[i]); break;
+				}
+			}
+			commandSequence.Add(new RtcCommandType(this, hierarchyLevel + 1));
+			// Leaves Items non-null, which the Add commands and Remove rely on.
+			UpdateModel();
+			commandSequence.ItemChanged += CommandSequence_ItemChanged;
+			commandSequence.CollectionChanged += CommandSequence_CollectionChanged;
+			this.model.PropertyChanged += OnModelPropertyChanged;
+		}
+
 		#endregion
 		#region Property EventHandler
 

@@ -151,25 +151,25 @@ namespace Solsalix.SyncAxisConfig.ViewModels
                         // model.
                         switch (value)
                         {
-                            case ItemsChoiceType.DurationValue:
+                            case ItemsChoiceType.Delay:
                                 commandValue = new DurationViewModel(new Duration(), hierarchyLevel + 1);
                                 break;
 
-                            case ItemsChoiceType.AnalogOutValue:
-                                // Analog out starts at 0, while WaveValue uses the same view model
-                                // with an untouched default model.
+                            case ItemsChoiceType.SetAnalogOut1:
+                                // Analog out 1 starts at 0, while analog out 2 uses the same view
+                                // model with an untouched default model.
                                 commandValue = new AnalogOutTypeViewModel(new AnalogOutType() { Value = 0 }, hierarchyLevel + 1);
                                 break;
 
-                            case ItemsChoiceType.WaveValue:
+                            case ItemsChoiceType.SetAnalogOut2:
                                 commandValue = new AnalogOutTypeViewModel(new AnalogOutType(), hierarchyLevel + 1);
                                 break;
 
-                            case ItemsChoiceType.DigitalOutValue:
+                            case ItemsChoiceType.SetExt1DigitalOut:
                                 commandValue = new DigitalOutTypeViewModel(new DigitalOutType(), hierarchyLevel + 1);
                                 break;
 
-                            case ItemsChoiceType.LaserPinOutValue:
+                            case ItemsChoiceType.SetLaserPinOut:
                                 commandValue = new LaserPinOutTypeViewModel(new LaserPinOutType(), hierarchyLevel + 1);
                                 break;
 

@@ -109,7 +109,7 @@ namespace Solsalix.SyncAxisConfig.Views
                 // Each pasted line must be "length<TAB>velocity" in invariant culture, the format
                 // Copy writes, e.g. "1.5\t200".
                 var list = serialized.Split('\n').Select(x => x.Split('\t')).Select(p => new DataPointLengthVelTypeViewModel(new DataPointLengthVelType(double.Parse(p[0], CultureInfo.InvariantCulture), double.Parse(p[1], CultureInfo.InvariantCulture)))).ToList();
-                list.Add(new DataPointLengthVelTypeViewModel(new DataPointLengthVelType()));
+                list.Add(new DataPointLengthVelTypeViewModel(null));
                 // Clearing happens only after every line parses, so a failed paste keeps the
                 // existing rows.
                 this.DataPoints.Clear();
@@ -145,7 +145,7 @@ namespace Solsalix.SyncAxisConfig.Views
                     }
                     // Every load ends with one empty point, the row where users type a new pair;
                     // Copy, Remove and dragging all skip it.
-                    DataPoints.Add(new DataPointLengthVelTypeViewModel(new DataPointLengthVelType()));
+                    DataPoints.Add(new DataPointLengthVelTypeViewModel(null));
                 }
             }
             catch (Exception)

@@ -109,7 +109,7 @@ namespace Solsalix.SyncAxisConfig.Views
                 // Each pasted line must be "radius<TAB>factor" in invariant culture, the format
                 // Copy writes, e.g. "10\t0.8".
                 var list = serialized.Split('\n').Select(x => x.Split('\t')).Select(p => new RadiusFactorTypeDataPointViewModel(new CharacteristicCurveRadiusFactorTypeDataPoint(double.Parse(p[0], CultureInfo.InvariantCulture), double.Parse(p[1], CultureInfo.InvariantCulture)))).ToList();
-                list.Add(new RadiusFactorTypeDataPointViewModel(new CharacteristicCurveRadiusFactorTypeDataPoint()));
+                list.Add(new RadiusFactorTypeDataPointViewModel(null));
                 // Clearing happens only after every line parses, so a failed paste keeps the
                 // existing rows.
                 this.DataPoints.Clear();
@@ -145,7 +145,7 @@ namespace Solsalix.SyncAxisConfig.Views
                     }
                     // Every load ends with one empty point, the row where users type a new pair;
                     // Copy, Remove and dragging all skip it.
-                    DataPoints.Add(new RadiusFactorTypeDataPointViewModel(new CharacteristicCurveRadiusFactorTypeDataPoint()));
+                    DataPoints.Add(new RadiusFactorTypeDataPointViewModel(null));
                 }
             }
             catch (Exception)

@@ -142,7 +142,7 @@ namespace Solsalix.SyncAxisConfig.Views
 
                 // Puts back the empty entry row at the end, because the parsed text never contains
                 // it.
-                result.Add(new VelocityFactorTypeDataPointViewModel(new CharacteristicCurveVelocityFactorTypeDataPoint()));
+                result.Add(new VelocityFactorTypeDataPointViewModel(null));
 
                 // Clear and AddRange run only after every line parsed, so a failed paste keeps the
                 // old rows.
@@ -182,7 +182,7 @@ namespace Solsalix.SyncAxisConfig.Views
                         DataPoints.Add(new VelocityFactorTypeDataPointViewModel(p));
                     }
 
-                    DataPoints.Add(new VelocityFactorTypeDataPointViewModel(new CharacteristicCurveVelocityFactorTypeDataPoint()));
+                    DataPoints.Add(new VelocityFactorTypeDataPointViewModel(null));
                 }
             }
             catch (Exception)
