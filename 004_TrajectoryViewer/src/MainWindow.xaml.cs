@@ -412,6 +412,12 @@ namespace TrajectoryViewer
             PopupColorMap.IsOpen = !PopupColorMap.IsOpen;
         }
 
+        private void ColorMap_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            // ColorMapStyleChosen ignores null, the selection of a rebuilt list.
+            _viewModel.ColorMapStyleChosen((string)((ListBox)sender).SelectedItem);
+        }
+
         private void ButtonConfigInfo_Click(object sender, RoutedEventArgs e)
         {
             PopupConfigInfo.IsOpen = !PopupConfigInfo.IsOpen;

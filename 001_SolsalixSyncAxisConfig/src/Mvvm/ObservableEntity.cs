@@ -84,6 +84,7 @@ namespace Solsalix.SyncAxisConfig.Mvvm
 
         /// <summary>
         /// Checks the attributes of one property again and replaces its errors; true when valid.
+        /// A valid value raises the property's change notice; the callers raise it otherwise.
         /// </summary>
         protected bool Validate<T>(Expression<Func<T>> property)
         {
@@ -92,7 +93,12 @@ namespace Solsalix.SyncAxisConfig.Mvvm
             {
                 RaiseErrorsChanged(member.Name);
             }
-            return ValidateProperty(member);
+            bool valid = ValidateProperty(member);
+            if (valid)
+            {
+                OnNotifyPropertyChanged(member.Name);
+            }
+            return valid;
         }
 
         private bool ValidateProperty(PropertyInfo property)

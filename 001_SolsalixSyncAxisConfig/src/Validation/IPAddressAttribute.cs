@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel.DataAnnotations;
+using System.Globalization;
 
 namespace Solsalix.SyncAxisConfig
 {
@@ -24,7 +25,8 @@ namespace Solsalix.SyncAxisConfig
             foreach (string part in parts)
             {
                 byte number;
-                if (part.Length == 0 || part.Length > 3 || !Char.IsDigit(part[0]) || !Byte.TryParse(part, out number))
+                // digits only: no sign, no blanks
+                if (part.Length > 3 || !Byte.TryParse(part, NumberStyles.None, CultureInfo.InvariantCulture, out number))
                     return false;
             }
             return true;

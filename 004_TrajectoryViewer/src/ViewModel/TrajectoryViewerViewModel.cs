@@ -1714,7 +1714,7 @@ namespace TrajectoryViewer.ViewModel
             set
             {
                 _laserControlParameter1SelectedIndex = value;
-                OnPropertyChanged("LaserControlParameter1Index");
+                OnPropertyChanged("LaserControlParameter1SelectedIndex");
             }
         }
 
@@ -1728,7 +1728,7 @@ namespace TrajectoryViewer.ViewModel
             set
             {
                 _laserControlParameter2SelectedIndex = value;
-                OnPropertyChanged("LaserControlParameter2Index");
+                OnPropertyChanged("LaserControlParameter2SelectedIndex");
             }
         }
 
@@ -3464,6 +3464,12 @@ namespace TrajectoryViewer.ViewModel
             VelocityStageYBreached = _velocityStageYBreached;
             AccelerationStageYBreached = _accelerationStageYBreached;
             JerkStageYBreached = _jerkStageYBreached;
+            VelocityScannerXBreached = _velocityScannerXBreached;
+            VelocityScannerYBreached = _velocityScannerYBreached;
+            AccelerationScannerXBreached = _accelerationScannerXBreached;
+            AccelerationScannerYBreached = _accelerationScannerYBreached;
+            JerkScannerXBreached = _jerkScannerXBreached;
+            JerkScannerYBreached = _jerkScannerYBreached;
 
             _limitsBreached = false;
             _limitsBreached |= _positionStageXBreached;
@@ -3476,6 +3482,12 @@ namespace TrajectoryViewer.ViewModel
             _limitsBreached |= _velocityStageYBreached;
             _limitsBreached |= _accelerationStageYBreached;
             _limitsBreached |= _jerkStageYBreached;
+            _limitsBreached |= _velocityScannerXBreached;
+            _limitsBreached |= _velocityScannerYBreached;
+            _limitsBreached |= _accelerationScannerXBreached;
+            _limitsBreached |= _accelerationScannerYBreached;
+            _limitsBreached |= _jerkScannerXBreached;
+            _limitsBreached |= _jerkScannerYBreached;
 
             LimitsBreached = _limitsBreached;
         }
@@ -3537,7 +3549,7 @@ namespace TrajectoryViewer.ViewModel
 
             Is3D = ZAxis == ZAxisType.None ? Visibility.Collapsed : Visibility.Visible;
 
-            OnPropertyChanged("DataLoaded");
+            OnPropertyChanged("ValidDataLoaded");
         }
 
         private readonly ObservableCollection<string> _headNumberListViewItems = new ObservableCollection<string>();
@@ -3589,6 +3601,12 @@ namespace TrajectoryViewer.ViewModel
             _velocityStageYBreached = false;
             _accelerationStageYBreached = false;
             _jerkStageYBreached = false;
+            _velocityScannerXBreached = false;
+            _velocityScannerYBreached = false;
+            _accelerationScannerXBreached = false;
+            _accelerationScannerYBreached = false;
+            _jerkScannerXBreached = false;
+            _jerkScannerYBreached = false;
         }
 
         /// <summary>
@@ -4119,8 +4137,8 @@ namespace TrajectoryViewer.ViewModel
                     _guideVert2 = null;
                 }
 
-                GuideDifferenceHorz = Math.Abs(_guideVert1Pos - _guideVert2Pos);
-                GuideDifferenceVert = Math.Abs(_guideHorz1Pos - _guideHorz1Pos);
+                GuideDifferenceHorz = Math.Abs(_guideHorz2Pos - _guideHorz1Pos);
+                GuideDifferenceVert = Math.Abs(_guideVert2Pos - _guideVert1Pos);
             }
             _inhibitUpdate = false;
             // Called with null arguments once the rebuild is finished, to push the final positions
