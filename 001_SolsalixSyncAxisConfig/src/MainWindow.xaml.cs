@@ -53,11 +53,6 @@ namespace Solsalix.SyncAxisConfig
                 list.GetFilepath(list.Current);
         }
 
-        private void OnExit(object sender, RoutedEventArgs e)
-        {
-            Close();
-        }
-
         /// <summary>
         /// Closing asks to save each open configuration; Cancel on any of them keeps the window
         /// open.

@@ -11,7 +11,8 @@ namespace ConfigEditor.Tests
 {
     /// <summary>
     /// One test per editing job: an edit on a section view model of a ConfigurationViewModel must
-    /// reach the XML that Save writes (validated against the schema, no errors).
+    /// count as a change and reach the XML that Save writes (validated against the schema, no
+    /// errors).
     /// </summary>
     public class EditorJobTests
     {
@@ -24,6 +25,7 @@ namespace ConfigEditor.Tests
 
         internal static XElement Saved(ConfigurationViewModel configuration)
         {
+            Assert.True(configuration.HasChanges);
             var stream = new MemoryStream();
             var errors = configuration.Save(stream);
             Assert.True(errors.Count == 0, string.Join("\n", errors));
@@ -45,7 +47,8 @@ namespace ConfigEditor.Tests
             Assert.Equal(8, navigation.Items.Count());
             Assert.All(navigation.Items, x => Assert.IsType(x.PropertyType, x.Item));
             Assert.Same(configuration.GeneralConfig, navigation.Item);
-            Assert.Equal("Configuration", Saved(configuration).Name.LocalName);
+            Assert.False(configuration.HasChanges);
+            Assert.Empty(configuration.Save(new MemoryStream()));
         }
 
         [Fact]
@@ -65,6 +68,7 @@ namespace ConfigEditor.Tests
                     opened = Serializer.Deserialize(stream);
                 var reopened = new ConfigurationViewModel(opened, path);
                 Assert.Equal("run.log", reopened.GeneralConfig.LogConfig.LogfilePath);
+                Assert.False(reopened.HasChanges);
                 Assert.Equal(Serializer.SerializeToString(configuration.Model, false), Serializer.SerializeToString(reopened.Model, false));
             }
             finally
@@ -195,16 +199,20 @@ namespace ConfigEditor.Tests
         }
 
         [Fact]
-        public void IoJob_WritesTheLaserInitSequence()
+        public void IoJob_WritesDefaultOutputAndLaserInitSequence()
         {
             var configuration = NewConfiguration();
+            configuration.IOInitialisationConfig.HasDefaultOutputs = true;
+            // a value typed in switches the output on
+            configuration.IOInitialisationConfig.DefaultOutputs.AnalogOut1.Value = 0.5;
             configuration.IOInitialisationConfig.HasLaserInitSequence = true;
             var sequence = configuration.IOInitialisationConfig.LaserInitSequence;
             sequence.Commands.Last().CommandType = ItemsChoiceType.SetLaserPinOut;
             ((LaserPinOutTypeViewModel)sequence.Commands.First().CommandValue).Value = "2";
 
-            var init = Element(Saved(configuration), "IOInitialisationConfig", "LaserInitSequence");
-            Assert.Equal("2", Element(init, "SetLaserPinOut").Value);
+            var io = Element(Saved(configuration), "IOInitialisationConfig");
+            Assert.Equal("0.5", Element(io, "DefaultOutputs", "AnalogOut1").Value);
+            Assert.Equal("2", Element(io, "LaserInitSequence", "SetLaserPinOut").Value);
         }
 
         [Fact]

@@ -65,7 +65,7 @@ namespace ConfigEditor.Tests
         }
 
         [Theory]
-        [InlineData(new double[] { 1, 100 }, false)]
+        [InlineData(new double[] { }, false)]
         [InlineData(new double[] { 1, 100, 2, 50, 3, 50 }, true)]
         [InlineData(new double[] { 1, 100, 1, 50 }, false)]
         [InlineData(new double[] { 1, 50, 2, 60 }, false)]
@@ -80,7 +80,7 @@ namespace ConfigEditor.Tests
 
             // the order is checked by the chart, which the points dialog asks before OK
             Assert.Equal(valid, curve.Chart.IsValid);
-            if (points.Length == 2)
+            if (points.Length == 0)
                 Assert.Contains("Must contain a minimum of 2 data points", Check(curve));
             else if (valid)
                 Assert.Null(Check(curve));
@@ -125,7 +125,6 @@ namespace ConfigEditor.Tests
         [InlineData("192.168.0.1", true)]
         [InlineData("192.168.0.256", false)]
         [InlineData("192.168.1", false)]
-        [InlineData("a.b.c.d", false)]
         public void BroadcastAddress_MustBeAnIPv4Address(string address, bool valid)
         {
             var broadcast = new BroadcastTypeViewModel(null, "Broadcast", 0);

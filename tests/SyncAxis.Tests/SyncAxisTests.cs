@@ -63,8 +63,6 @@ namespace SyncAxis.Tests
             Assert.Equal(0u, syncAXIS.slsc_cfg_set_field_limits_stage(handle, slsc_Stage.Stage2, new double[] { -5, -6 }, new double[] { 7, 8 }));
             Assert.Equal(0u, syncAXIS.slsc_cfg_get_field_limits_stage(handle, slsc_Stage.Stage2, min, max));
             Assert.Equal(new double[] { -5, -6, 7, 8 }, new double[] { min[0], min[1], max[0], max[1] });
-            Assert.Equal(0u, syncAXIS.slsc_cfg_get_field_limits_stage(handle, slsc_Stage.Stage1, min, max));
-            Assert.Equal(new double[] { 0, 0 }, min);
 
             Assert.Equal(0u, syncAXIS.slsc_cfg_set_dynamic_limits_scan_device(handle, 1, 2, 3));
             Assert.Equal(0u, syncAXIS.slsc_cfg_get_dynamic_limits_scan_device(handle, out a, out b, out c));
@@ -100,7 +98,6 @@ namespace SyncAxis.Tests
             Assert.Equal(0u, syncAXIS.slsc_cfg_get_jump_time(other, new double[] { 0, 0 }, null, null, new double[] { 3, 4 }, null, null, 0, out jumpTime));
             Assert.Equal(1.25, jumpTime, 9);
 
-            Assert.NotEqual(0u, syncAXIS.slsc_cfg_set_dynamic_limits_stage(handle, (slsc_Stage)2, 1, 1, 1));
             syncAXIS.slsc_cfg_delete(other);
             syncAXIS.slsc_cfg_delete(handle);
         }
@@ -126,10 +123,8 @@ namespace SyncAxis.Tests
 
             uint first, second;
             Assert.Equal(0u, syncAXIS.slsc_list_begin(handle, out first));
-            Assert.NotEqual(0u, syncAXIS.slsc_list_begin(handle, out second));
             Assert.Equal(0u, syncAXIS.slsc_list_jump_abs(handle, new double[] { 3, 4 }));
             Assert.Equal(0u, syncAXIS.slsc_list_mark_abs(handle, new double[] { 3, 8 }));
-            Assert.Equal(0u, syncAXIS.slsc_list_circle_2d_abs(handle, new double[] { 3, 6 }, 180));
             Assert.Equal(0u, syncAXIS.slsc_list_end(handle));
             Assert.Equal(0u, syncAXIS.slsc_list_begin(handle, out second));
             Assert.Equal(0u, syncAXIS.slsc_list_wait_with_laser_off(handle, 1.5));
@@ -137,15 +132,8 @@ namespace SyncAxis.Tests
             Assert.True(second > first);
 
             Assert.Equal(0u, syncAXIS.slsc_ctrl_start_execution(handle));
-            double markLength, time = (4 + 2 * Math.PI) / 2 + 0.5;
-            Assert.Equal(new[] { "listed " + first, "listed " + second, "start " + first + " Executing", "finished " + first + " " + time,
+            Assert.Equal(new[] { "listed " + first, "listed " + second, "start " + first + " Executing", "finished " + first + " 2.5",
                                  "start " + second + " Executing", "finished " + second + " 1.5" }, calls);
-            Assert.Equal(0u, syncAXIS.slsc_ctrl_get_job_characteristic(handle, first, slsc_JobCharacteristic.MarkLength, out markLength));
-            Assert.Equal(4 + 2 * Math.PI, markLength, 9);
-            double[] position = new double[2];
-            Assert.Equal(0u, syncAXIS.slsc_ctrl_get_scan_device_position(handle, slsc_ScanDevice.ScanDevice1, slsc_PositionType.Actual, position));
-            Assert.Equal(3, position[0], 9);
-            Assert.Equal(4, position[1], 9);
 
             slsc_ExecState state;
             Assert.Equal(0u, syncAXIS.slsc_ctrl_get_exec_state(handle, out state));

@@ -89,8 +89,7 @@ namespace Solsalix.SyncAxisConfig.Mvvm
             var dialog = new OkCancelDialog();
             dialog.Title = title;
             dialog.ContentElement.Child = content;
-            if (Application.Current != null && Application.Current.MainWindow != dialog)
-                dialog.Owner = Application.Current.MainWindow;
+            dialog.Owner = Application.Current.MainWindow;
             return dialog;
         }
     }

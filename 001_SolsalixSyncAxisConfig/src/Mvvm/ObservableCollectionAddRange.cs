@@ -10,15 +10,6 @@ namespace Solsalix.SyncAxisConfig.Mvvm
     /// </summary>
     public class ObservableCollectionAddRange<T> : ObservableCollection<T>
     {
-        public ObservableCollectionAddRange()
-        {
-        }
-
-        public ObservableCollectionAddRange(IEnumerable<T> collection)
-            : base(collection)
-        {
-        }
-
         public void AddRange(IEnumerable<T> collection)
         {
             CheckReentrancy();

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel;
 
@@ -12,31 +11,15 @@ namespace Solsalix.SyncAxisConfig.Mvvm
     {
         public class ItemChangedEventArgs : EventArgs
         {
-            public ItemChangedEventArgs(T item, string propertyName)
+            public ItemChangedEventArgs(T item)
             {
                 Item = item;
-                PropertyName = propertyName;
             }
 
             public T Item { get; private set; }
-
-            public string PropertyName { get; private set; }
         }
 
         public event EventHandler<ItemChangedEventArgs> ItemChanged;
-
-        public ObservableCollectionEx()
-        {
-        }
-
-        public ObservableCollectionEx(IEnumerable<T> collection)
-            : base(collection)
-        {
-            foreach (T item in this)
-            {
-                Attach(item);
-            }
-        }
 
         protected override void ClearItems()
         {
@@ -101,7 +84,7 @@ namespace Solsalix.SyncAxisConfig.Mvvm
         {
             if (ItemChanged != null)
             {
-                ItemChanged(this, new ItemChangedEventArgs((T)sender, e.PropertyName));
+                ItemChanged(this, new ItemChangedEventArgs((T)sender));
             }
         }
     }

@@ -75,7 +75,7 @@ namespace Solsalix.SyncAxisConfig.Mvvm
             BeginPass();
             foreach (PropertyInfo property in GetType().GetProperties())
             {
-                if (property.GetIndexParameters().Length == 0 && property.IsDefined(typeof(ValidationAttribute), true))
+                if (property.IsDefined(typeof(ValidationAttribute), true))
                 {
                     ValidateProperty(property);
                 }

@@ -23,7 +23,7 @@ namespace Solsalix.SyncAxisConfig.ViewModels
 
         private Configuration model;
         private string fileName;
-        private bool hasChanges;
+        private string savedXml;
         private bool isXmlVisible;
         private NavigationViewModel navigation;
         private RelayCommand saveFileCommand;
@@ -57,6 +57,7 @@ namespace Solsalix.SyncAxisConfig.ViewModels
 
             foreach (ObservableEntity section in Sections)
                 section.PropertyChanged += OnSectionChanged;
+            savedXml = CurrentXml();
         }
 
         /// <summary>
@@ -71,7 +72,6 @@ namespace Solsalix.SyncAxisConfig.ViewModels
 
         private void OnSectionChanged(object sender, PropertyChangedEventArgs e)
         {
-            HasChanges = true;
             if (IsXmlVisible)
                 OnNotifyPropertyChanged(() => XmlText);
         }
@@ -122,19 +122,18 @@ namespace Solsalix.SyncAxisConfig.ViewModels
         }
 
         /// <summary>
-        /// Set by every change in a section, cleared by saving.
+        /// Whether the configuration as it would be saved differs from the one opened or last
+        /// saved. Not every section passes on the changes of its parts, so the XML is compared.
         /// </summary>
         public bool HasChanges
         {
-            get { return hasChanges; }
-            set
-            {
-                if (hasChanges != value)
-                {
-                    hasChanges = value;
-                    OnNotifyPropertyChanged(() => HasChanges);
-                }
-            }
+            get { return CurrentXml() != savedXml; }
+        }
+
+        private string CurrentXml()
+        {
+            UpdateModel();
+            return Serializer.SerializeToString(model, false);
         }
 
         public bool IsMigrated
@@ -261,7 +260,7 @@ namespace Solsalix.SyncAxisConfig.ViewModels
                 errors = Save(stream);
             RemoveBackup();
             FileName = fileName;
-            HasChanges = false;
+            savedXml = CurrentXml();
             return errors;
         }
 
@@ -336,7 +335,6 @@ namespace Solsalix.SyncAxisConfig.ViewModels
         {
             if (HasChanges)
             {
-                SetSectionModels();
                 Directory.CreateDirectory(Path.GetDirectoryName(BackupFileName));
                 using (var stream = new FileStream(BackupFileName, FileMode.Create))
                     Serializer.Serialize(stream, model, true);

@@ -93,9 +93,7 @@ namespace Solsalix.SyncAxisConfig.ViewModels
                     current = value;
                     OnNotifyPropertyChanged(() => Current);
                     OnNotifyPropertyChanged(() => Item);
-                    // Setting Current to null passes the reference check and then dereferences
-                    // null here.
-                    current.RaiseItemChanged();
+                    current?.RaiseItemChanged();
                 }
             }
         }

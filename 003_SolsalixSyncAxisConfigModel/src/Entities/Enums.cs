@@ -40,9 +40,5 @@ namespace Solsalix.SyncAxisConfig.Model.Entities
 
     /// <summary>Element names of the commands of an RTC command sequence.</summary>
     [XmlType(Namespace = "syncAXIS", IncludeInSchema = false)]
-    public enum ItemsChoiceType
-    {
-        Delay, SetLaserPinOut, SetAnalogOut1, SetAnalogOut2, SetExt1DigitalOut,
-        DurationValue, AnalogOutValue, WaveValue, DigitalOutValue, LaserPinOutValue
-    }
+    public enum ItemsChoiceType { Delay, SetLaserPinOut, SetAnalogOut1, SetAnalogOut2, SetExt1DigitalOut }
 }

@@ -12,7 +12,7 @@ namespace Solsalix.SyncAxisConfig.Model.Entities
         public LogConfigType LogConfig { get { return logConfig; } set { Set(ref logConfig, value); } }
         public SimulationConfigType SimulationConfig { get { return simulationConfig; } set { Set(ref simulationConfig, value); } }
 
-        /// <summary>Fills in the default log and simulation settings.</summary>
+        /// <summary>Fills in the default log and simulation settings (plain placeholder values).</summary>
         public GeneralConfigType InitNew()
         {
             LogConfig = new LogConfigType

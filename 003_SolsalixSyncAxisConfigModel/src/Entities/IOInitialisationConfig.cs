@@ -41,15 +41,9 @@ namespace Solsalix.SyncAxisConfig.Model.Entities
         [XmlElement("SetAnalogOut1", typeof(AnalogOutType))]
         [XmlElement("SetAnalogOut2", typeof(AnalogOutType))]
         [XmlElement("SetExt1DigitalOut", typeof(DigitalOutType))]
-        [XmlElement("DurationValue", typeof(Duration))]
-        [XmlElement("AnalogOutValue", typeof(AnalogOutType))]
-        [XmlElement("WaveValue", typeof(AnalogOutType))]
-        [XmlElement("DigitalOutValue", typeof(DigitalOutType))]
-        [XmlElement("LaserPinOutValue", typeof(LaserPinOutType))]
         [XmlChoiceIdentifier("ItemsElementName")]
         public object[] Items { get { return items; } set { Set(ref items, value); } }
 
-        [XmlElement("ItemsElementName")]
         [XmlIgnore]
         public ItemsChoiceType[] ItemsElementName { get { return itemsElementName; } set { Set(ref itemsElementName, value); } }
     }

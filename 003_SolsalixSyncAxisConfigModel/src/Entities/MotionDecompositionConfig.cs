@@ -14,7 +14,7 @@ namespace Solsalix.SyncAxisConfig.Model.Entities
         public MotionDecompositionConfigTypeFilterBandwidth FilterBandwidth { get { return filterBandwidth; } set { Set(ref filterBandwidth, value); } }
         public HeuristicConfigType HeuristicConfig { get { return heuristicConfig; } set { Set(ref heuristicConfig, value); } }
 
-        /// <summary>Creates the defaults: a filter bandwidth of 100 Hz and no dynamic reduction functions.</summary>
+        /// <summary>Creates the defaults: a filter bandwidth of 100 Hz (a plain placeholder value) and no dynamic reduction functions.</summary>
         public static MotionDecompositionConfigType CreateNew()
         {
             return new MotionDecompositionConfigType

@@ -134,6 +134,7 @@ namespace Solsalix.SyncAxisConfig.Model.Entities
         public enum ScanHeadDeviceType { XL, D3X, Custom }
 
         // Preset limits per device type: velocity (rad/s), acceleration (rad/s^2), jerk (rad/s^3).
+        // Plain placeholder values made up for this model, not data of the real scan heads.
         private static readonly double[] xlLimits = { 100, 1000000, 1000000000 };
         private static readonly double[] d3xLimits = { 50, 500000, 500000000 };
 

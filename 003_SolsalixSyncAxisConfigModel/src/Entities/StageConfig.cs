@@ -44,7 +44,8 @@ namespace Solsalix.SyncAxisConfig.Model.Entities
     [XmlType(Namespace = "syncAXIS")]
     public class StageDynamicLimitsType : EntityBase
     {
-        // Default limits: velocity (mm/s), acceleration (mm/s^2), jerk (mm/s^3).
+        // Default limits: velocity (mm/s), acceleration (mm/s^2), jerk (mm/s^3). Plain placeholder
+        // values made up for this model, not data of a real stage.
         private const double DefaultVelocity = 100;
         private const double DefaultAcceleration = 1000;
         private const double DefaultJerk = 100000;
