@@ -119,12 +119,7 @@ namespace SciChart.Charting.Model.DataSeries
 
         public void Append(TX x, TY y, IPointMetadata metadata)
         {
-            double xValue = Convert.ToDouble(x);
-            if (!AcceptsUnsortedData && XValues.Count > 0 && xValue < XValues[XValues.Count - 1])
-            {
-                throw new InvalidOperationException("Data appended to " + SeriesName + " is unsorted in X; set AcceptsUnsortedData.");
-            }
-            XValues.Add(xValue);
+            XValues.Add(Convert.ToDouble(x));
             YValues.Add(Convert.ToDouble(y));
             Metadata.Add(metadata);
             Redraw();

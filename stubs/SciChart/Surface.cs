@@ -1,8 +1,8 @@
 // Stand-in for the chart surface of the SciChart WPF chart library (XAML namespace
 // http://schemas.abtsoftware.co.uk/scichart), which is not served here. A plain WPF element that
 // draws its bound line series, numeric axes, line annotations, title and legend itself; a mouse
-// modifier zooms (wheel), pans and drags editable lines (left button) and shows a tooltip; a
-// colour-map bar edits a minimum and maximum. Only the members the trajectory viewer calls exist.
+// modifier drags editable lines (the viewer's guides) and shows a tooltip; a colour-map bar edits
+// a minimum and maximum. Only the members the trajectory viewer calls exist.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -331,32 +331,6 @@ namespace SciChart.Charting.Visuals
             return min + f * (max - min);
         }
 
-        /// <summary>Scales every axis by factor around the data value under the point.</summary>
-        internal void ZoomAt(Point point, double factor)
-        {
-            foreach (NumericAxisViewModel axis in Axes(XAxes).Concat(Axes(YAxes)))
-            {
-                bool horizontal = IsXAxis(axis);
-                double center = FromPixel(axis, horizontal ? point.X : point.Y, horizontal);
-                axis.VisibleRange = new DoubleRange(center + (ToDouble(axis.VisibleRange.Min) - center) * factor, center + (ToDouble(axis.VisibleRange.Max) - center) * factor);
-                axis.Ranged = true;
-            }
-            InvalidateVisual();
-        }
-
-        /// <summary>Shifts every axis so that the data under from moves to to.</summary>
-        internal void Pan(Point from, Point to)
-        {
-            foreach (NumericAxisViewModel axis in Axes(XAxes).Concat(Axes(YAxes)))
-            {
-                bool horizontal = IsXAxis(axis);
-                double shift = FromPixel(axis, horizontal ? from.X : from.Y, horizontal) - FromPixel(axis, horizontal ? to.X : to.Y, horizontal);
-                axis.VisibleRange = new DoubleRange(ToDouble(axis.VisibleRange.Min) + shift, ToDouble(axis.VisibleRange.Max) + shift);
-                axis.Ranged = true;
-            }
-            InvalidateVisual();
-        }
-
         /// <summary>The editable line annotation within 5 px of the point, or null.</summary>
         internal LineAnnotationViewModel HitAnnotation(Point point)
         {
@@ -634,8 +608,8 @@ namespace SciChart.Charting.Visuals
     }
 
     /// <summary>
-    /// Lies over the surface: the wheel zooms, the left button drags an editable line or pans, and
-    /// hovering shows TooltipDataContext's object for the nearest point in TooltipTemplate.
+    /// Lies over the surface: the left button drags an editable line, and hovering shows
+    /// TooltipDataContext's object for the nearest point in TooltipTemplate.
     /// </summary>
     public class MouseModifier : Canvas
     {
@@ -644,7 +618,6 @@ namespace SciChart.Charting.Visuals
         public static readonly DependencyProperty ShowTooltipProperty = DependencyProperty.Register("ShowTooltip", typeof(bool), typeof(MouseModifier), new PropertyMetadata(true));
 
         private readonly ToolTip _toolTip = new ToolTip { Placement = PlacementMode.Relative };
-        private Point? _dragFrom;
         private LineAnnotationViewModel _dragged;
 
         public MouseModifier()
@@ -659,24 +632,20 @@ namespace SciChart.Charting.Visuals
 
         private SciChartSurface Surface => Parent as SciChartSurface;
 
-        /// <summary>Ends a pan or drag in progress.</summary>
+        /// <summary>Ends a drag in progress.</summary>
         public void ResetInertia()
         {
-            _dragFrom = null;
             _dragged = null;
             ReleaseMouseCapture();
         }
 
-        protected override void OnMouseWheel(MouseWheelEventArgs e)
-        {
-            Surface?.ZoomAt(e.GetPosition(this), e.Delta > 0 ? 0.8 : 1.25);
-        }
-
         protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
         {
-            _dragFrom = e.GetPosition(this);
-            _dragged = Surface?.HitAnnotation(_dragFrom.Value);
-            CaptureMouse();
+            _dragged = Surface?.HitAnnotation(e.GetPosition(this));
+            if (_dragged != null)
+            {
+                CaptureMouse();
+            }
         }
 
         protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
@@ -697,18 +666,10 @@ namespace SciChart.Charting.Visuals
             {
                 return;
             }
-            if (_dragFrom != null && e.LeftButton == MouseButtonState.Pressed)
+            if (_dragged != null && e.LeftButton == MouseButtonState.Pressed)
             {
                 _toolTip.IsOpen = false;
-                if (_dragged != null)
-                {
-                    surface.MoveAnnotation(_dragged, point);
-                }
-                else
-                {
-                    surface.Pan(_dragFrom.Value, point);
-                }
-                _dragFrom = point;
+                surface.MoveAnnotation(_dragged, point);
                 return;
             }
             int index = ShowTooltip && TooltipDataContext != null && surface.Plot.Contains(point) ? surface.NearestIndex(point, 20) : -1;

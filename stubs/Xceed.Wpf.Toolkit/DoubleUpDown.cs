@@ -1,13 +1,11 @@
 // Stand-in for the DoubleUpDown of the Xceed Extended WPF Toolkit (XAML namespace
 // http://schemas.xceed.com/wpf/xaml/toolkit), which is not served here. A text box for a number:
-// typing a number or pressing Up/Down (by Increment) sets Value, and every change of Value raises
-// ValueChanged.
+// typing a number sets Value, and every change of Value raises ValueChanged.
 using System;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using System.Windows.Input;
 using System.Windows.Markup;
 
 [assembly: XmlnsDefinition("http://schemas.xceed.com/wpf/xaml/toolkit", "Xceed.Wpf.Toolkit")]
@@ -18,7 +16,6 @@ namespace Xceed.Wpf.Toolkit
     {
         public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(double?), typeof(DoubleUpDown),
             new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnValueChanged));
-        public static readonly DependencyProperty IncrementProperty = DependencyProperty.Register("Increment", typeof(double), typeof(DoubleUpDown), new PropertyMetadata(1.0));
         public static readonly RoutedEvent ValueChangedEvent = EventManager.RegisterRoutedEvent("ValueChanged", RoutingStrategy.Bubble,
             typeof(RoutedPropertyChangedEventHandler<object>), typeof(DoubleUpDown));
 
@@ -26,7 +23,6 @@ namespace Xceed.Wpf.Toolkit
         private bool _fromUser;
 
         public double? Value { get { return (double?)GetValue(ValueProperty); } set { SetValue(ValueProperty, value); } }
-        public double Increment { get { return (double)GetValue(IncrementProperty); } set { SetValue(IncrementProperty, value); } }
 
         public event RoutedPropertyChangedEventHandler<object> ValueChanged
         {
@@ -44,16 +40,6 @@ namespace Xceed.Wpf.Toolkit
                 SetValueByUser(value);
                 _settingText = false;
             }
-        }
-
-        protected override void OnPreviewKeyDown(KeyEventArgs e)
-        {
-            if (e.Key == Key.Up || e.Key == Key.Down)
-            {
-                SetValueByUser((Value ?? 0) + (e.Key == Key.Up ? Increment : -Increment));
-                e.Handled = true;
-            }
-            base.OnPreviewKeyDown(e);
         }
 
         private void SetValueByUser(double value)

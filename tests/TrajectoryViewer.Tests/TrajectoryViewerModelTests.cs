@@ -58,8 +58,9 @@ namespace TrajectoryViewer.Tests
 
         /// <summary>
         /// n samples of two heads and a stage moving steadily: head 0 by (0.1, 0.05) mm, head 1
-        /// by (0.2, 0.1) mm and the stage by 0.01 mm in x per cycle. The laser switches on in
-        /// sample 2 and off in sample 6, 3 µs into the cycle; the job function is i / 4.
+        /// by (0.2, 0.1) mm and the stage by 0.01 mm in x per cycle; a stage Z accelerates
+        /// (3 + 0.001 i² mm). The laser switches on in sample 2 and off in sample 6, 3 µs into
+        /// the cycle; the job function is i / 4.
         /// </summary>
         private string Write(string name, ZAxisType zAxis, bool binary, int n = 10, string header = null, bool xml = true)
         {
@@ -85,7 +86,7 @@ namespace TrajectoryViewer.Tests
                 }
                 values.Add(0.01 * i);
                 values.Add(0.0);
-                if (zAxis == ZAxisType.Stage) values.Add(3.0);
+                if (zAxis == ZAxisType.Stage) values.Add(3.0 + 0.001 * i * i);
                 values.AddRange(i == 2 ? new object[] { 1, 3e-6 } : new object[] { 0 });
                 values.AddRange(i == 6 ? new object[] { 1, 3e-6 } : new object[] { 0 });
                 values.Add((double)i);
@@ -163,7 +164,7 @@ namespace TrajectoryViewer.Tests
             Assert.Equal(10, data.Count);
             Assert.Equal(ZAxisType.Stage, _model.ZAxis);
             Assert.Equal(0.6, data[3].Scanner[1].X.Position, 9);
-            Assert.Equal(3.0, data[3].Stage.Z.Position);
+            Assert.Equal(3.009, data[3].Stage.Z.Position, 9);
             Assert.Equal(9UL, data[9].Index);
             Assert.Equal(2UL, data[9].JobFunction);
             Assert.Equal(10, _model.ConfigInfoList[0].DataElementCount);
@@ -184,15 +185,17 @@ namespace TrajectoryViewer.Tests
         }
 
         [Fact]
-        public async Task Dynamics_OfSteadyMotion_InMetresPerSecondAndCombined()
+        public async Task Dynamics_OfKnownMotion_InMetresPerSecondAndCombined()
         {
-            var data = await Load(Write("v.txt", ZAxisType.Scanner, false));
+            var data = await Load(Write("v.txt", ZAxisType.Stage, false));
 
             DataTuple sample = data[5];
             Assert.Equal(10.0, sample.Scanner[0].X.Velocity, 6);
             Assert.Equal(10.0, data[0].Scanner[0].X.Velocity, 6);
-            Assert.Equal(0.0, sample.Scanner[0].X.Acceleration, 3);
-            Assert.Equal(0.0, sample.Scanner[0].X.Jerk, 3);
+            Assert.Equal(0.9, sample.Stage.Z.Velocity, 6);
+            Assert.Equal(20000.0, sample.Stage.Z.Acceleration, 3);
+            Assert.Equal(2e9, data[2].Stage.Z.Jerk, 1.0);
+            Assert.Equal(0.0, sample.Stage.Z.Jerk, 1.0);
             Assert.Equal(11.0, sample.QueryY(DataType.Combined, DataXYZType.X, DataDynamicsType.Velocity, 0, false), 6);
             Assert.Equal(Math.Sqrt(125), sample.QueryY(DataType.Scanner, DataXYZType.SqrtX2Y2, DataDynamicsType.Velocity, 0, false), 6);
             Assert.Equal(1.0, sample.QueryY(DataType.Stage, DataXYZType.X, DataDynamicsType.Velocity, 0, false), 6);
@@ -231,7 +234,7 @@ namespace TrajectoryViewer.Tests
         [Fact]
         public async Task Reduction_EveryNthLineAndDouglasPeucker()
         {
-            string path = Write("r.txt", ZAxisType.Scanner, false, 20);
+            string path = Write("r.txt", ZAxisType.Stage, false, 20);
             _model.DataReductionMode = DataReductionMode.NthLine;
             _model.NthLine = 3;
 
@@ -248,7 +251,7 @@ namespace TrajectoryViewer.Tests
             _model.DataReductionMode = DataReductionMode.DouglasPeucker;
             _model.ReductionTolerance = 0.01;
             var reduced = await Load(path);
-            Assert.Equal(new ulong[] { 0, 1, 2, 5, 6, 19 }, reduced.Select(d => d.Index));
+            Assert.Equal(new ulong[] { 0, 1, 2, 5, 6, 9, 13, 19 }, reduced.Select(d => d.Index));
         }
 
         [Fact]

@@ -36,9 +36,6 @@ namespace TrajectoryViewer.Model
 
             HasStage = other.HasStage;
             Mode = other.Mode;
-            ScanheadCount = other.ScanheadCount;
-            ZAxis = other.ZAxis;
-            DebugFile = other.DebugFile;
 
             StageDelay = other.StageDelay;
             StageDelayOffset = other.StageDelayOffset;

@@ -3449,8 +3449,7 @@ namespace TrajectoryViewer.ViewModel
         }
 
         /// <summary>
-        /// Raises notifications for the breach fields and combines them into LimitsBreached. Only
-        /// the flags assigned here take part in the summary.
+        /// Raises notifications for the breach fields and combines them into LimitsBreached.
         /// </summary>
         private void UpdateLimitBreachedProperties()
         {
