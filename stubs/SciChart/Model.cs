@@ -1,7 +1,8 @@
 // Stand-in for the data and MVVM model types of the SciChart WPF chart library, which is not
-// served here. Only what the trajectory viewer calls: ranges, XY data series that keep what is
-// appended, axis / line-series / line-annotation view models and the tooltip's SeriesInfo. The
-// SciChartSurface of this stand-in (Surface.cs) draws them.
+// served here. Only what the trajectory viewer calls: ranges, XY data series that keep the points
+// appended to them, axis / line-series / line-annotation view models and the tooltip's SeriesInfo.
+// Nothing is drawn: the SciChartSurface of this stand-in (Surface.cs) holds them and sets the
+// axes' visible ranges.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -52,40 +53,18 @@ namespace SciChart.Data.Model
 
 namespace SciChart.Data.Numerics
 {
-    /// <summary>Round tick values (1, 2 or 5 times a power of ten) for an axis.</summary>
-    public static class TickCalculator
+    /// <summary>Only gives the namespace the viewer imports; nothing in it is used.</summary>
+    internal static class NamespacePlaceholder
     {
-        public static List<double> GetTicks(double min, double max, int count)
-        {
-            var ticks = new List<double>();
-            if (!(max > min) || count < 1 || double.IsInfinity(max - min))
-            {
-                return ticks;
-            }
-            double raw = (max - min) / count;
-            double magnitude = Math.Pow(10, Math.Floor(Math.Log10(raw)));
-            double n = raw / magnitude;
-            double step = (n < 1.5 ? 1 : n < 3 ? 2 : n < 7 ? 5 : 10) * magnitude;
-            for (double t = Math.Ceiling(min / step) * step; t <= max; t += step)
-            {
-                ticks.Add(Math.Abs(t) < step * 1e-9 ? 0 : t);
-            }
-            return ticks;
-        }
     }
 }
 
 namespace SciChart.Charting.Model.ChartData
 {
-    /// <summary>The point under the mouse, handed to the tooltip's data-context function.</summary>
+    /// <summary>The point a tooltip is asked about, handed to the tooltip's data-context function.</summary>
     public class SeriesInfo
     {
-        public SeriesInfo(int dataSeriesIndex)
-        {
-            DataSeriesIndex = dataSeriesIndex;
-        }
-
-        public int DataSeriesIndex { get; }
+        public int DataSeriesIndex { get; set; }
     }
 }
 
@@ -99,64 +78,37 @@ namespace SciChart.Charting.Model.DataSeries
     public interface IDataSeries
     {
         string SeriesName { get; }
-        /// <summary>The surface that shows the series; set when the series is attached to one.</summary>
+        /// <summary>The surface that holds the series; set when the series is attached to one.</summary>
         ISciChartSurface ParentSurface { get; set; }
         List<double> XValues { get; }
         List<double> YValues { get; }
-        List<IPointMetadata> Metadata { get; }
     }
 
     public class XyDataSeries<TX, TY> : IDataSeries
     {
-        private int _suspended;
-
         public string SeriesName { get; set; }
         public bool AcceptsUnsortedData { get; set; }
         public ISciChartSurface ParentSurface { get; set; }
         public List<double> XValues { get; } = new List<double>();
         public List<double> YValues { get; } = new List<double>();
-        public List<IPointMetadata> Metadata { get; } = new List<IPointMetadata>();
 
+        /// <summary>Keeps the point; its metadata only coloured the drawn line, so it is not kept.</summary>
         public void Append(TX x, TY y, IPointMetadata metadata)
         {
             XValues.Add(Convert.ToDouble(x));
             YValues.Add(Convert.ToDouble(y));
-            Metadata.Add(metadata);
-            Redraw();
         }
 
-        /// <summary>Appends made until the returned token is disposed do not redraw the surface.</summary>
+        /// <summary>Nothing is drawn, so there are no redraws to hold back; the token only closes the block.</summary>
         public IDisposable SuspendUpdates()
         {
-            _suspended++;
-            return new Resume(this);
+            return new UpdateSuspender();
         }
 
-        private void Redraw()
+        private sealed class UpdateSuspender : IDisposable
         {
-            if (_suspended == 0 && ParentSurface is SciChartSurface surface)
-            {
-                surface.Dispatcher.BeginInvoke(new Action(surface.InvalidateElement));
-            }
-        }
-
-        private sealed class Resume : IDisposable
-        {
-            private XyDataSeries<TX, TY> _series;
-
-            public Resume(XyDataSeries<TX, TY> series)
-            {
-                _series = series;
-            }
-
             public void Dispose()
             {
-                if (_series != null)
-                {
-                    _series._suspended--;
-                    _series.Redraw();
-                    _series = null;
-                }
             }
         }
     }
@@ -168,7 +120,7 @@ namespace SciChart.Charting.Model.ChartSeries
     {
     }
 
-    /// <summary>A numeric axis: the surface lays it out, ranges it and draws it.</summary>
+    /// <summary>A numeric axis: the surface it is attached to gives its data range and size.</summary>
     public class NumericAxisViewModel : IAxisViewModel, IAxis
     {
         private IRange _visibleRange = new DoubleRange(0, 10);
@@ -187,29 +139,27 @@ namespace SciChart.Charting.Model.ChartSeries
             set { _visibleRange = value ?? _visibleRange; }
         }
 
-        /// <summary>Range of the data drawn against this axis; null while it has none.</summary>
+        /// <summary>Range of the series' data against this axis; null while it has none.</summary>
         public IRange DataRange => Surface?.GetDataRange(this);
 
-        public double ActualWidth { get; internal set; }
-        public double ActualHeight { get; internal set; }
+        /// <summary>Nothing is laid out, so the axis spans the whole surface.</summary>
+        public double ActualWidth => Surface?.ActualWidth ?? 0;
+        public double ActualHeight => Surface?.ActualHeight ?? 0;
 
         internal SciChartSurface Surface { get; set; }
-        /// <summary>Set once the axis has been given a range from its data or by a zoom.</summary>
-        internal bool Ranged { get; set; }
 
+        /// <summary>Sets the range at once and lets the surface's viewport manager adjust it.</summary>
         public void AnimateVisibleRangeTo(IRange range, TimeSpan duration, Action completed)
         {
             VisibleRange = range;
-            Ranged = true;
-            Surface?.InvalidateElement();
+            Surface?.CalculateRanges();
             completed?.Invoke();
         }
     }
 
-    /// <summary>Gives the stroke colour of a point; null keeps the series' Stroke.</summary>
+    /// <summary>Marks the colouring of a line series; nothing is drawn, so it is never asked.</summary>
     public interface IPaletteProvider
     {
-        Color? OverrideStrokeColor(IRenderableSeriesViewModel series, int index, IPointMetadata metadata);
     }
 
     public interface IRenderableSeriesViewModel
@@ -217,10 +167,7 @@ namespace SciChart.Charting.Model.ChartSeries
         IDataSeries DataSeries { get; }
     }
 
-    /// <summary>
-    /// A line series. The surface draws it through a LineSeriesPresenter styled with the resource
-    /// named by StyleKey.
-    /// </summary>
+    /// <summary>A line series: its data and the Y axis it belongs to; the stroke properties are only kept.</summary>
     public class LineRenderableSeriesViewModel : IRenderableSeriesViewModel
     {
         public IDataSeries DataSeries { get; set; }
@@ -239,7 +186,7 @@ namespace SciChart.Charting.Model.ChartSeries
         IComparable Y1 { get; set; }
     }
 
-    /// <summary>A line across the plot; editable lines can be dragged with the mouse.</summary>
+    /// <summary>A line across the plot; a change of X1 or Y1 is reported through PropertyChanged.</summary>
     public abstract class LineAnnotationViewModel : IAnnotationViewModel, INotifyPropertyChanged
     {
         private IComparable _x1;
