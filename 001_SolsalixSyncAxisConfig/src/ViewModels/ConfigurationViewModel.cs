@@ -260,7 +260,8 @@ namespace Solsalix.SyncAxisConfig.ViewModels
                 errors = Save(stream);
             RemoveBackup();
             FileName = fileName;
-            savedXml = CurrentXml();
+            // Save has already written the sections into the model.
+            savedXml = Serializer.SerializeToString(model, false);
             return errors;
         }
 
