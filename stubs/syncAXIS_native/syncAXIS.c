@@ -13,7 +13,8 @@
  *    callbacks, Finished after the last one), slsc_ctrl_stop drops waiting jobs (Stopped);
  *  - an unknown handle, a missing file, a list command outside a job or a bad argument returns a
  *    nonzero code and stores an error (per handle; errors of no valid handle go to a common list)
- *    that slsc_ctrl_get_error_count / slsc_ctrl_get_error read back.
+ *    that slsc_ctrl_get_error_count / slsc_ctrl_get_error read back (the newest 32; older ones give way);
+ *  - at most 64 jobs wait for execution: slsc_list_begin refuses another with a nonzero code and an error.
  * Not modelled: hardware I/O (laser, analog/digital outputs, correction files are only accepted),
  * simulation output files, input buffer limits. Enum values match the C# enums in 002_part/src.
  */
@@ -62,13 +63,17 @@ static Instance inst[MAX_INSTANCES];
 static Instance *lookup(u32 h) { return h > 0 && h < MAX_INSTANCES && inst[h].used ? &inst[h] : NULL; }
 
 static u32 fail(Instance *I, u32 code, const char *fmt, ...) {
+  va_list ap;
   if (!I) I = &inst[0];
-  if (I->err_count < MAX_ERRORS) {
-    va_list ap; va_start(ap, fmt);
-    vsnprintf(I->err_msg[I->err_count], sizeof I->err_msg[0], fmt, ap);
-    va_end(ap);
-    I->err_code[I->err_count++] = code;
+  if (I->err_count == MAX_ERRORS) { /* full: the oldest error gives way to the newest */
+    memmove(I->err_code, I->err_code + 1, sizeof I->err_code - sizeof I->err_code[0]);
+    memmove(I->err_msg, I->err_msg + 1, sizeof I->err_msg - sizeof I->err_msg[0]);
+    I->err_count--;
   }
+  va_start(ap, fmt);
+  vsnprintf(I->err_msg[I->err_count], sizeof I->err_msg[0], fmt, ap);
+  va_end(ap);
+  I->err_code[I->err_count++] = code;
   return code;
 }
 
@@ -382,6 +387,8 @@ EXPORT u32 slsc_list_begin(u32 h, u32 *JobID) {
   *JobID = 0;
   GET(h);
   if (I->open_job) return fail(I, ERR_JOB_OPEN, "job %u is still open", I->open_job);
+  if (I->jobs[(I->next_job + 1) % MAX_JOBS].state == JOB_CLOSED)
+    return fail(I, ERR_ARGUMENT, "no room for job %u: %d jobs are waiting", I->next_job + 1, MAX_JOBS);
   I->open_job = *JobID = ++I->next_job;
   memset(JOB, 0, sizeof *JOB);
   JOB->id = I->open_job; JOB->state = JOB_OPEN;
