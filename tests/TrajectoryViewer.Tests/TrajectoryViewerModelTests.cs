@@ -57,12 +57,12 @@ namespace TrajectoryViewer.Tests
         }
 
         /// <summary>
-        /// n samples of two heads and a stage moving steadily: head 0 by (0.1, 0.05) mm, head 1
+        /// n samples of two heads (or `heads`) and a stage moving steadily: head 0 by (0.1, 0.05) mm, head 1
         /// by (0.2, 0.1) mm and the stage by 0.01 mm in x per cycle; a stage Z accelerates
         /// (3 + 0.001 i² mm). The laser switches on in sample 2 and off in sample 6, 3 µs into
         /// the cycle; the job function is i / 4.
         /// </summary>
-        private string Write(string name, ZAxisType zAxis, bool binary, int n = 10, string header = null, bool xml = true)
+        private string Write(string name, ZAxisType zAxis, bool binary, int n = 10, string header = null, bool xml = true, int heads = 2)
         {
             var text = new StringBuilder();
             text.Append(header ?? "# Version: 1.8\n# Binary: " + binary + "\n# Mode: ScannerAndStage\n# ScanheadCount: 2\n# ZAxis: " + zAxis
@@ -78,7 +78,7 @@ namespace TrajectoryViewer.Tests
             for (int i = 0; i < n; i++)
             {
                 var values = new List<object>();
-                for (int head = 1; head <= 2; head++)
+                for (int head = 1; head <= heads; head++)
                 {
                     values.Add(0.1 * head * i);
                     values.Add(0.05 * head * i);
@@ -185,6 +185,15 @@ namespace TrajectoryViewer.Tests
         }
 
         [Fact]
+        public async Task StageOnlyFile_NoScanhead_PlotsStageAsHeadOne()
+        {
+            var data = await Load(Write("stage.txt", ZAxisType.None, false, 3, "# Binary: False\n# Mode: StageOnly\n# ScanheadCount: 0\n# ZAxis: None\n", heads: 0));
+
+            Assert.Equal(0.02, data[2].QueryY(DataType.Combined, DataXYZType.X, DataDynamicsType.Position, 0, false), 9);
+            Assert.Equal(0.0, data[2].Scanner[0].X.Position);
+        }
+
+        [Fact]
         public async Task Dynamics_OfKnownMotion_InMetresPerSecondAndCombined()
         {
             var data = await Load(Write("v.txt", ZAxisType.Stage, false));
@@ -223,8 +232,8 @@ namespace TrajectoryViewer.Tests
         {
             string path = Write("c.txt", ZAxisType.Scanner, false);
 
-            var byTime = await Load(path, false, c => { c.DataTimeStart = 2 * T; c.DataTimeEnd = 5 * T; });
-            Assert.Equal(new ulong[] { 2, 3, 4, 5 }, byTime.Select(d => d.Index));
+            var byTime = await Load(path, false, c => { c.DataTimeStart = 0.00003; c.DataTimeEnd = 0.00007; });
+            Assert.Equal(new ulong[] { 3, 4, 5, 6, 7 }, byTime.Select(d => d.Index));
             Assert.True(_model.ConfigInfoList[0].PartialLoad);
 
             var byJob = await Load(path, false, c => { c.JobFunctionStart = 1; c.JobFunctionEnd = 1; });
@@ -296,6 +305,12 @@ namespace TrajectoryViewer.Tests
             Assert.False(accurate[2].LaserData.LaserToggle);
             Assert.Equal(0.23, inserted.Scanner[0].X.Position, 9);
             Assert.Equal(2.3 * T, inserted.Time, 12);
+
+            _model.DataReductionMode = DataReductionMode.NthLine;
+            _model.NthLine = 4;
+            var thinned = await Load(path);
+            Assert.Equal(new[] { false, true, false }, thinned.Where(d => !d.Fake).Select(d => d.LaserData.LaserToggle));
+            _model.DataReductionMode = DataReductionMode.None;
 
             _model.LaserDelayShift = false;
             _model.ShowLaserSwitchOffset = true;

@@ -352,6 +352,11 @@ namespace TrajectoryViewer.Model
                         nextReport = stream.Position + step;
                     }
                     DataTuple sample = raw.ToDataTuple(config.ZAxis, config.ScanheadCount);
+                    if (sample.Scanner.Count == 0)
+                    {
+                        // A stage-only file has no scan head; head 1 at zero lets the stage be plotted.
+                        sample.Scanner.Add(new AxesData());
+                    }
                     if (!thinAtRead || count % nth == 0)
                     {
                         sample.Index = (ulong)count;
@@ -362,6 +367,12 @@ namespace TrajectoryViewer.Model
                             sample.SpotDistance = 1000.0 * (spotDistanceChannel == 1 ? sample.LaserData.LaserCntlParam1 : sample.LaserData.LaserCntlParam2);
                         }
                         data.Add(sample);
+                    }
+                    else
+                    {
+                        // A skipped record's laser delays go to the sample kept before it, counted from that sample's time.
+                        data[data.Count - 1].LaserData.LaserOnDelays.AddRange(sample.LaserData.LaserOnDelays.Select(d => d + count % nth * CyclePeriod));
+                        data[data.Count - 1].LaserData.LaserOffDelays.AddRange(sample.LaserData.LaserOffDelays.Select(d => d + count % nth * CyclePeriod));
                     }
                     count++;
                 }
@@ -375,7 +386,8 @@ namespace TrajectoryViewer.Model
                 data = ApplyLaserTiming(data, config);
             }
 
-            data = data.Where(d => d.Time >= config.DataTimeStart && d.Time <= config.DataTimeEnd
+            // n * CyclePeriod may lie a rounding above a typed end time of n x 10 us.
+            data = data.Where(d => d.Time >= config.DataTimeStart && d.Time <= config.DataTimeEnd + 1e-6 * CyclePeriod
                 && d.JobFunction >= config.JobFunctionStart && d.JobFunction <= config.JobFunctionEnd).ToList();
             config.CroppedStart = config.DataTimeStart > config.DataTimeMin || config.JobFunctionStart > config.JobFunctionMin;
             config.CroppedEnd = config.DataTimeEnd < config.DataTimeMax || config.JobFunctionEnd < config.JobFunctionMax;
