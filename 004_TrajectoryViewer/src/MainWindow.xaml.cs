@@ -502,6 +502,9 @@ namespace TrajectoryViewer
                     };
                     inputSettings.SetFileList(FileList);
                     inputSettings.ShowDialog();
+                    _viewModel.AfterLoadSetup();
+                    cbLaserControlParameter1.IsChecked = false;
+                    cbLaserControlParameter2.IsChecked = false;
                 }
             }
         }

@@ -17,7 +17,6 @@ namespace TrajectoryViewer.View
         private readonly TrajectoryViewerViewModel _viewModel = TrajectoryViewerViewModel.Instance;
         private List<ConfigInfoStruct> _fileList;
         private bool _loading;
-        private bool _done;
 
         public InputSettings()
         {
@@ -68,15 +67,14 @@ namespace TrajectoryViewer.View
             // The caller runs AfterLoadSetup once this window has closed, so it waits for the load.
             await _viewModel.OpenFile(_fileList, sender == AppendButton);
             _loading = false;
-            _done = true;
             Close();
         }
 
         protected override void OnClosing(CancelEventArgs e)
         {
-            // Cancel_Click sets FileReadCancel, so AfterLoadSetup leaves the view as it is. During
-            // a load the window stays open until OpenFile has returned.
-            if (!_done)
+            // Closing during a load cancels it: Cancel_Click sets FileReadCancel, so AfterLoadSetup
+            // leaves the view as it is. The window stays open until OpenFile has returned.
+            if (_loading)
             {
                 _viewModel.Cancel_Click();
                 e.Cancel = _loading;

@@ -3158,11 +3158,12 @@ namespace TrajectoryViewer.ViewModel
                     AxisType_X_Checked = true;
                     this.Options.Axis = AxisType.X;
                     DataTimeOrXTypeChosen = DataTimeOrXType.Time;
-                    DataXYZTypeChosenList[0] = DataXYZType.None;
-                    DataXYZTypeChosenList[1] = (this.Options.View == ViewType.None ? DataXYZType.NoData : DataXYZType.X);
+                    DataXYZTypeChosenList[0] = (this.Options.View == ViewType.None ? DataXYZType.NoData : DataXYZType.X);
+                    DataXYZTypeChosenList[1] = DataXYZType.None;
                     // This recursive refresh ends because the axis has just been switched to X, so
-                    // the Z condition no longer holds on the inner call.
+                    // the Z condition no longer holds on the inner call; it draws the series.
                     await ChangeData();
+                    return;
                 }
 
                 renderSeriesTask1 = DrawPath(0, DataAxis.TimeOrX, Color.FromRgb(198, 6, 81), "First");
@@ -3498,6 +3499,7 @@ namespace TrajectoryViewer.ViewModel
         /// </summary>
         private void Model_DataChanged(object sender, DataChangedEventArgs e)
         {
+            ZAxis = _model.ZAxis;
             ClearLimitBreachedTexts();
 
             SetWindowTitle();
@@ -3515,7 +3517,6 @@ namespace TrajectoryViewer.ViewModel
 
 
             InitializeXmlTracker(e);
-            LoadDynamicLimits(e);
 
             FileName = e.Filename;
             Microvectors = e.Microvectors;
@@ -3535,8 +3536,9 @@ namespace TrajectoryViewer.ViewModel
             _numberOfScanheads = e.NumberOfScanheads;
 
             // This resets HeadNumber to 0, which triggers a refresh when the head was previously
-            // another value.
+            // another value. The limits are indexed by HeadNumber, so they are loaded after it.
             SetHeadNumberListViewItems(_numberOfScanheads);
+            LoadDynamicLimits(e);
 
             if (_ctsDataChanged != null)
             {
@@ -3662,7 +3664,7 @@ namespace TrajectoryViewer.ViewModel
                 }
             }
 
-            if (this.Options.View == ViewType.Position && this.Options.Device == DeviceType.Scanner)
+            if (this.Options.View == ViewType.Position && this.Options.Device == DeviceType.Scanner && _model.ScannerLimitsValid)
             {
                 if (this.Options.Axis == AxisType.X || this.Options.Axis == AxisType.All)
                 {
@@ -3681,7 +3683,7 @@ namespace TrajectoryViewer.ViewModel
                 PlotHorizontalLimitAnnotion(_yAxisStageMax, _yAxisStageMin, Colors.Orange);
             }
 
-            if (this.Options.View == ViewType.Position2D && this.Options.Device == DeviceType.Scanner)
+            if (this.Options.View == ViewType.Position2D && this.Options.Device == DeviceType.Scanner && _model.ScannerLimitsValid)
             {
                 PlotVerticalLimitAnnotion(_xAxisScannerMax, _xAxisScannerMin, Colors.Orange);
                 PlotHorizontalLimitAnnotion(_yAxisScannerMax, _yAxisScannerMin, Colors.Orange);
@@ -4596,9 +4598,8 @@ namespace TrajectoryViewer.ViewModel
         {
             bool breached = false;
 
-            // The stage checks are also nested under the scanner-limit validity test, so without
-            // valid scanner limits no limit is checked at all and every sample keeps the path
-            // colour.
+            // Scanner limits are checked once a field is set, stage limits once a configuration
+            // has been loaded.
             if (_model.ScannerLimitsValid)
             {
                 if (!TrajectoryViewer.Model.ExtensionMethods.InRange(data.Scanner[HeadNumber].X.Position, _xAxisScannerMin, _xAxisScannerMax, 0.001))
@@ -4650,7 +4651,10 @@ namespace TrajectoryViewer.ViewModel
                     _jerkScannerYBreached = true;
                     breached |= JerkScannerYBreachedVisible;
                 }
+            }
 
+            if (XmlLoaded)
+            {
                 if (!TrajectoryViewer.Model.ExtensionMethods.InRange(data.Stage.X.Position, _xAxisStageMin, _xAxisStageMax, 0.001))
                 {
                     _positionStageXBreached = true;
@@ -4795,8 +4799,6 @@ namespace TrajectoryViewer.ViewModel
                 try
                 {
                     await _model.OpenFiles(files, append);
-
-                    ZAxis = _model.ZAxis;
                 }
                 // another process is using the file
                 catch (IOException e)
@@ -5013,9 +5015,10 @@ namespace TrajectoryViewer.ViewModel
         {
             SciChartSurface.ChartModifier.ResetInertia();
             SciChart.Charting.Visuals.ISciChartSurface parentSurface = null;
+            Task delay = Task.Delay(2000);
             Task task = Task.Run(() =>
             {
-                while (parentSurface == null)
+                while (parentSurface == null && !delay.IsCompleted)
                 {
                     if (RenderableSeries.Count() > 0)
                     {
@@ -5024,7 +5027,7 @@ namespace TrajectoryViewer.ViewModel
                 }
             });
 
-            if (await Task.WhenAny(task, Task.Delay(2000)) == task)
+            if (await Task.WhenAny(task, delay) == task && parentSurface != null)
             {
                 // Axis ranges belong to the chart's UI thread, so the zoom is marshalled through
                 // the dispatcher.
