@@ -182,6 +182,9 @@ namespace ConfigEditor.Tests
             var configuration = NewConfiguration();
             var motion = configuration.MotionDecompositionConfig;
             motion.HasDynamicReductionFunctions = true;
+            // counts typed over others, more than one apart
+            motion.HeuristicCount = 4;
+            Assert.Equal(4, motion.HeuristicConfig.Count());
             motion.HeuristicCount = 2;
             foreach (var curve in motion.HeuristicConfig.Select(x => x.DynamicReductionFunction))
             {
@@ -216,10 +219,14 @@ namespace ConfigEditor.Tests
         }
 
         [Fact]
-        public void TrajectoryJob_WritesMarkSpeed()
+        public void TrajectoryJob_WritesMarkSpeedAndClearsAutoCyclicGeometry()
         {
             var configuration = NewConfiguration();
             configuration.TrajectoryConfig.MarkConfig.MarkSpeed.Value = 2.5;
+            var geometry = configuration.TrajectoryConfig.GeometryConfig;
+            geometry.AutoCyclicGeometry = true;
+            geometry.AutoCyclicGeometry = false;
+            Assert.False(geometry.AutoCyclicGeometry);
 
             Assert.Equal("2.5", Element(Saved(configuration), "TrajectoryConfig", "MarkConfig", "MarkSpeed").Value);
         }

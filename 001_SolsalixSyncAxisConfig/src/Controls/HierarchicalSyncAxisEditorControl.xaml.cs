@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using Solsalix.SyncAxisConfig.ViewModels;
 using Solsalix.SyncAxisConfig.Properties;
 
@@ -16,6 +17,10 @@ namespace Solsalix.SyncAxisConfig.Controls
         private GridLength xmlGridLength = new GridLength(1, GridUnitType.Star);
         private GridLength editorGridLength = new GridLength(5, GridUnitType.Star);
 
+        /// <summary>
+        /// Kept here because CommandManager holds its handlers only weakly.
+        /// </summary>
+        private readonly EventHandler xmlRefresh;
 
         public HierarchicalSyncAxisEditorControl()
         {
@@ -25,6 +30,11 @@ namespace Solsalix.SyncAxisConfig.Controls
             // Widths are captured whenever the application loses activation, not only on exit.
             Application.Current.Deactivated += Current_Deactivated;
 
+            // WPF raises RequerySuggested after each key press and click, so the preview is read
+            // again after every edit, also those no section passes on.
+            xmlRefresh = (sender, e) => RefreshXml();
+            CommandManager.RequerySuggested += xmlRefresh;
+
             var editorWith = Settings.Default.EditorGridLength;
             var xmlWith = Settings.Default.XmlGridLength;
 
@@ -32,16 +42,23 @@ namespace Solsalix.SyncAxisConfig.Controls
             // 5*:1*.
             if (editorWith > 0.0d && xmlWith > 0.0d)
             {
-                // These are not applied to the columns here. They take effect in
-                // UpdateGridColumnWidths once a ConfigurationViewModel becomes the DataContext.
-                editorGridLength = new GridLength(editorWith, GridUnitType.Star);
-                xmlGridLength = new GridLength(xmlWith, GridUnitType.Star);
+                // Applied to the columns as well, so the first DataContext with the pane hidden
+                // keeps them.
+                editorGridLength = EditorGridColumn.Width = new GridLength(editorWith, GridUnitType.Star);
+                xmlGridLength = XmlGridColumn.Width = new GridLength(xmlWith, GridUnitType.Star);
             }
         }
 
         void Current_Deactivated(object sender, EventArgs e)
         {
             PersistColumnWidths();
+        }
+
+        private void RefreshXml()
+        {
+            var viewModel = DataContext as ConfigurationViewModel;
+            if (viewModel != null && viewModel.IsXmlVisible)
+                XmlViewControl.GetBindingExpression(TextBox.TextProperty).UpdateTarget();
         }
 
         private void PersistColumnWidths()
@@ -97,9 +114,12 @@ namespace Solsalix.SyncAxisConfig.Controls
             if (viewModel != null && !viewModel.IsXmlVisible)
             {
                 // The current, possibly user-dragged widths are kept so that showing the pane
-                // again restores them.
-                xmlGridLength = XmlGridColumn.Width;
-                editorGridLength = EditorGridColumn.Width;
+                // again restores them; a pane already hidden (0*) has none to keep.
+                if (XmlGridColumn.Width.Value > 0)
+                {
+                    xmlGridLength = XmlGridColumn.Width;
+                    editorGridLength = EditorGridColumn.Width;
+                }
 
                 EditorGridColumn.Width = new GridLength(5, GridUnitType.Star);
                 // At 0* the XML column takes no space and the editor fills the grid.

@@ -210,12 +210,8 @@ namespace Solsalix.SyncAxisConfig.ViewModels
 
         public bool? AutoCyclicGeometry
         {
-            // The second assignment overwrites the first, so any non-null input, false included,
-            // stores true, and null stores false.
-            set { model.AutoCyclicGeometry = value ?? false; model.AutoCyclicGeometry = value != null; }
-            // False is shown as null, so a bound three-state control reads unchecked-by-default as
-            // indeterminate.
-            get { if (!model.AutoCyclicGeometry) return null; return model.AutoCyclicGeometry; }
+            set { model.AutoCyclicGeometry = value ?? false; }
+            get { return model.AutoCyclicGeometry; }
         }
 
         public GeometryConfigTypeSplineMode? SplineMode

@@ -231,19 +231,19 @@ namespace Solsalix.SyncAxisConfig.ViewModels
         }
 
         /// <summary>
-        /// Changes the model by one rule per call: drops the last rule when count is below the
-        /// array length, or adds one and rebuilds when above.
+        /// Changes the model one rule at a time until it holds count rules: drops the last rule
+        /// while count is below the array length, or adds one and rebuilds while above.
         /// </summary>
         private void UpdateHeuristics(int count)
         {
-            if (count < Model.HeuristicConfig.DynamicReductionFunctions.DynamicReductionFunction.Length)
+            while (count < Model.HeuristicConfig.DynamicReductionFunctions.DynamicReductionFunction.Length)
             {
                 // The slot of the removed last rule is cleared so no stale view model stays past
                 // the new count.
                 heuristicConfig[Model.HeuristicConfig.DynamicReductionFunctions.DynamicReductionFunction.Length - 1] = null;
                 Model.HeuristicConfig.DeleteOne();
             }
-            else if(count > Model.HeuristicConfig.DynamicReductionFunctions.DynamicReductionFunction.Length)
+            while(count > Model.HeuristicConfig.DynamicReductionFunctions.DynamicReductionFunction.Length)
             {
                 Model.HeuristicConfig.AddOne(null);
                 SetHeuristics(this.Model.HeuristicConfig);

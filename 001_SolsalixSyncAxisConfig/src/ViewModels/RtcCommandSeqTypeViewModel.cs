@@ -199,13 +199,13 @@ namespace Solsalix.SyncAxisConfig.ViewModels
 		public ICommand AddDelayCommand
 		{ get { if (addDelayCommand == null) addDelayCommand = new RelayCommand((p) => { AddDelay(null, true); }); return addDelayCommand; } }
 		/// <summary>
-		/// The command buttons pass null, so a new Duration is created; the membership check then
-		/// compares Items against null rather than against the new object.
+		/// The command buttons pass null, so a new Duration is created, and put into the model at
+		/// once.
 		/// </summary>
 		private void AddDelay(Entities.Duration duration = null, bool updateModel = false)
 		{
 			commandSequence.Add(new RtcCommandType(Entities.ItemsChoiceType.Delay, new DurationViewModel(duration ?? new Entities.Duration(), hierarchyLevel + 1), this, hierarchyLevel + 1));
-			if (updateModel && model.Items.Any((x) => x == duration))
+			if (updateModel)
 				UpdateModel();
 		}
 
@@ -214,7 +214,7 @@ namespace Solsalix.SyncAxisConfig.ViewModels
 		private void AddSetLaserPinOut(Entities.LaserPinOutType outType = null, bool updateModel = false)
 		{
 			commandSequence.Add(new RtcCommandType(Entities.ItemsChoiceType.SetLaserPinOut, new LaserPinOutTypeViewModel(outType ?? new Entities.LaserPinOutType(), hierarchyLevel + 1), this, hierarchyLevel + 1));
-			if (updateModel && model.Items.Any((x) => x == outType))
+			if (updateModel)
 				UpdateModel();
 		}
 
@@ -223,7 +223,7 @@ namespace Solsalix.SyncAxisConfig.ViewModels
 		private void AddSetAnalogOut1(Entities.AnalogOutType outType = null, bool updateModel = false)
 		{
 			commandSequence.Add(new RtcCommandType(Entities.ItemsChoiceType.SetAnalogOut1, new AnalogOutTypeViewModel(outType ?? new Entities.AnalogOutType(), hierarchyLevel + 1), this, hierarchyLevel + 1));
-			if (updateModel && model.Items.Any((x) => x == outType))
+			if (updateModel)
 				UpdateModel();
 		}
 
@@ -232,7 +232,7 @@ namespace Solsalix.SyncAxisConfig.ViewModels
 		private void AddSetAnalogOut2(Entities.AnalogOutType outType = null, bool updateModel = false)
 		{
 			commandSequence.Add(new RtcCommandType(Entities.ItemsChoiceType.SetAnalogOut2, new AnalogOutTypeViewModel(outType ?? new Entities.AnalogOutType(), hierarchyLevel + 1), this, hierarchyLevel + 1));
-			if (updateModel && model.Items.Any((x) => x == outType))
+			if (updateModel)
 				UpdateModel();
 		}
 
@@ -241,7 +241,7 @@ namespace Solsalix.SyncAxisConfig.ViewModels
 		private void AddSetExt1DigitalOut(Entities.DigitalOutType outType = null, bool updateModel = false)
 		{
 			commandSequence.Add(new RtcCommandType(Entities.ItemsChoiceType.SetExt1DigitalOut, new DigitalOutTypeViewModel(outType ?? new Entities.DigitalOutType(), hierarchyLevel + 1), this, hierarchyLevel + 1));
-			if (updateModel && model.Items.Any((x) => x == outType))
+			if (updateModel)
 				UpdateModel();
 		}
 
