@@ -264,16 +264,18 @@ namespace Solsalix.SyncAxisConfig.Model
                 overrides.Add(type, property.Name, attr);
             }
 
-            // Public fields with a DefaultValue are always mapped as XML attributes, whatever form
-            // they were declared with.
+            // Public fields with a DefaultValue keep the attribute, text or element form they were
+            // declared with, as the properties above.
             foreach (var field in type.GetFields(System.Reflection.BindingFlags.Instance |
                                                  System.Reflection.BindingFlags.Public |
                                                  System.Reflection.BindingFlags.DeclaredOnly))
             {
                 if (overrides[type, field.Name] != null) continue;
                 if (!field.GetCustomAttributes(typeof (System.ComponentModel.DefaultValueAttribute), true).Any()) continue;
+                var isAttribute = field.GetCustomAttribute<XmlAttributeAttribute>(true) != null;
+                var isText = field.GetCustomAttribute<XmlTextAttribute>(true) != null;
                 withOverrides.Add(type);
-                overrides.Add(type, field.Name, attributesWithDefaultAsAttribute);
+                overrides.Add(type, field.Name, isText ? attributesWithDefaultAsText : isAttribute ? attributesWithDefaultAsAttribute : attributesWithDefault);
             }
 
             visited.Add(type);

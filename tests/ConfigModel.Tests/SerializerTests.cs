@@ -133,6 +133,16 @@ namespace ConfigModel.Tests
             Assert.Contains("LaserDisable=\"true\"", withoutDefaults);
             // Reading the short form gives the defaults back.
             Assert.False(Serializer.Deserialize(withoutDefaults).LaserConfig.LaserControlFlags.PulseSwitchSetting);
+
+            // A public field with a default keeps its element form.
+            var writer = new StringWriter();
+            XmlSerializerIgnoringDefaultValuesKey.Create(typeof(FieldHolder), new[] {typeof(FieldHolder)}, false).GetSerializer().Serialize(writer, new FieldHolder());
+            Assert.Contains("<Count>0</Count>", writer.ToString());
+        }
+
+        public class FieldHolder
+        {
+            [System.ComponentModel.DefaultValue(0)] public int Count;
         }
 
         [Fact]
