@@ -75,12 +75,12 @@ namespace Solsalix.SyncAxisConfig.Controls
 
         public override void OnApplyTemplate()
         {
-            if (margin.HasValue)
+            if (margin.HasValue && !IsChecked)
             {
                 this.Margin = new Thickness(0);
             }
 
-            if (padding.HasValue)
+            if (padding.HasValue && !IsChecked)
             {
                 this.Padding = new Thickness(0);
             }

@@ -253,7 +253,7 @@ namespace Solsalix.SyncAxisConfig.ViewModels
                 }
                 // The model cannot hold null, so a cleared value is stored as 0 while Model itself
                 // reports null.
-                model.Value = value.GetValueOrDefault();
+                model.Value = this.value.GetValueOrDefault();
                 // A cleared value is not validated, so an empty shift is never reported as an
                 // error.
                 if (value != null)

@@ -105,8 +105,9 @@ namespace Solsalix.SyncAxisConfig.ViewModels
 
         public void AddNew()
         {
-            // Adds a blank row only when none exists, so repeated calls never stack empty rows.
-            if (!dataPoint.Any(x => !x.IsSpecified))
+            // Adds a blank row only when the list is empty or its last row is filled, so repeated
+            // calls never stack empty rows and a half-filled middle row cannot block the entry slot.
+            if (dataPoint.Count == 0 || dataPoint[dataPoint.Count - 1].IsSpecified)
             {
                 dataPoint.Add(new VelocityFactorTypeDataPointViewModel(null));
             }

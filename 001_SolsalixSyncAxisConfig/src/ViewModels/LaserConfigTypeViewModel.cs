@@ -143,8 +143,8 @@ namespace Solsalix.SyncAxisConfig.ViewModels
         }
 
         /// <summary>
-        /// The LaserOutput section contributes no text here, although Validate and IsValid both
-        /// check it.
+        /// Each present section adds its errors under its own name, as Validate and IsValid check
+        /// them.
         /// </summary>
         public override string GetError()
         {
@@ -152,6 +152,8 @@ namespace Solsalix.SyncAxisConfig.ViewModels
             ret.Append(MakeErrorString());
             if (this.HasLaserPortCfg)
                 ret.Append(MakeErrorString(nameof(LaserPortCfg), laserPortCfg.GetError()));
+            if (this.HasLaserOutput)
+                ret.Append(MakeErrorString(nameof(LaserOutput), laserOutput.GetError()));
             if (this.HasLaserStandby)
                 ret.Append(MakeErrorString(nameof(LaserStandby), laserStandby.GetError()));
             if (this.HasQSwitchDelay)

@@ -51,9 +51,8 @@ namespace Solsalix.SyncAxisConfig.ViewModels {
             set {
                 if (value != this.value) {
                     this.value = Math.Round(value, 12);
-                    // The model gets the unrounded entry while the view model keeps the value
-                    // rounded to 12 decimals.
-                    Model.Value = value;
+                    // The model gets the value rounded to 12 decimals, as the view model keeps it.
+                    Model.Value = this.value;
                     OnNotifyPropertyChanged(() => Value);
                 }
             }

@@ -63,7 +63,7 @@ namespace Solsalix.SyncAxisConfig.ViewModels
                         ? value
                         : Math.Round(value.Value, 12);
                     // A cleared value is written to the model as 0.
-                    Model.Value = value.GetValueOrDefault();
+                    Model.Value = this.value.GetValueOrDefault();
                     // The change is announced only when Validate returns false.
                     if (!Validate(() => Value))
                     {

@@ -41,18 +41,18 @@ namespace Solsalix.SyncAxisConfig.ViewModels
 
             this.model = model;
 
-            if (acceleration == null)
+            if (acceleration != null)
             {
-                acceleration = null;
+                acceleration.PropertyChanged -= OnValueChanged;
             }
             acceleration = new RadAccelerationViewModel(this.model.Acceleration, hierarchyLevel + 1);
             // Removing before adding keeps a handler from being attached twice to the same child.
             acceleration.PropertyChanged -= OnValueChanged;
             acceleration.PropertyChanged += OnValueChanged;
 
-            if (jerk == null)
+            if (jerk != null)
             {
-                jerk = null;
+                jerk.PropertyChanged -= OnValueChanged;
             }
             jerk = new RadJerkViewModel(this.model.Jerk, hierarchyLevel + 1);
             jerk.PropertyChanged -= OnValueChanged;

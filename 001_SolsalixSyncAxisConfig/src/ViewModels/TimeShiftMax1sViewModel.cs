@@ -35,9 +35,9 @@ namespace Solsalix.SyncAxisConfig.ViewModels
 
         public override void Validate()
         {
-            // Only positive values are range-checked; zero and negative values skip both bound
-            // checks here.
-            if (value > 0)
+            // Every value but zero is range-checked; zero counts as "not set" under a positive
+            // minimum, as Model shows.
+            if (value != 0)
             {
                 if (value < Minimum)
                     AddError("Value", string.Format("Must be greater or eaqual to {0}", Minimum));
