@@ -15,7 +15,7 @@ using SciChart.Data.Model;
 namespace SciChart.Core
 {
     /// <summary>Image format of SciChartSurface.ExportToFile.</summary>
-    public enum ExportType { Png }
+    public enum ExportType { Png, Jpeg, Bmp }
 }
 
 namespace SciChart.Data.Model

@@ -181,7 +181,7 @@ namespace SciChart.Charting.Visuals
             }
             RenderTargetBitmap bitmap = new RenderTargetBitmap(Math.Max(1, (int)ActualWidth), Math.Max(1, (int)ActualHeight), 96, 96, PixelFormats.Pbgra32);
             bitmap.Render(visual);
-            BitmapEncoder encoder = new PngBitmapEncoder();
+            BitmapEncoder encoder = exportType == ExportType.Bmp ? new BmpBitmapEncoder() : exportType == ExportType.Jpeg ? new JpegBitmapEncoder() : new PngBitmapEncoder();
             encoder.Frames.Add(BitmapFrame.Create(bitmap));
             using (FileStream stream = File.Create(fileName))
             {

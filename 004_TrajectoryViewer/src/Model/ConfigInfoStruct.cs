@@ -36,6 +36,8 @@ namespace TrajectoryViewer.Model
 
             HasStage = other.HasStage;
             Mode = other.Mode;
+            ScanheadCount = other.ScanheadCount;
+            ZAxis = other.ZAxis;
 
             StageDelay = other.StageDelay;
             StageDelayOffset = other.StageDelayOffset;
@@ -74,6 +76,7 @@ namespace TrajectoryViewer.Model
             WarningList = other.WarningList;
             DataReport = other.DataReport;
             ReportFilename = other.ReportFilename;
+            DebugFile = other.DebugFile;
 
             HasSubcycles = other.HasSubcycles;
         }

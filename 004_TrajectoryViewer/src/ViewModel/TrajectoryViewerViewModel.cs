@@ -1796,7 +1796,7 @@ namespace TrajectoryViewer.ViewModel
                 }
 
                 // pass it to the model
-                _model.NthLine = value;
+                _model.NthLine = _nthLine;
 
                 // determine modifier
                 int digit = _nthLine % 10;
@@ -3046,7 +3046,7 @@ namespace TrajectoryViewer.ViewModel
             // The same six stops are rendered into a 1-pixel-high GDI bitmap and sampled pixel by
             // pixel. This way the line colours match the WPF legend brush above. Both stop lists
             // must be kept identical.
-            System.Drawing.Drawing2D.LinearGradientBrush gradient = new System.Drawing.Drawing2D.LinearGradientBrush(new System.Drawing.RectangleF(0, 0, bmapwidth + 1, 5), System.Drawing.Color.Black, System.Drawing.Color.Black, 0f, false);
+            using System.Drawing.Drawing2D.LinearGradientBrush gradient = new System.Drawing.Drawing2D.LinearGradientBrush(new System.Drawing.RectangleF(0, 0, bmapwidth + 1, 5), System.Drawing.Color.Black, System.Drawing.Color.Black, 0f, false);
             System.Drawing.Drawing2D.ColorBlend colorBlend = new System.Drawing.Drawing2D.ColorBlend();
             colorBlend.Positions = new float[] { 0.0F, 0.2F, 0.4F, 0.6F, 0.8F, 1.0F };
             colorBlend.Colors = new System.Drawing.Color[] { System.Drawing.Color.DarkBlue, System.Drawing.Color.CornflowerBlue, System.Drawing.Color.DarkGreen, System.Drawing.Color.Chartreuse, System.Drawing.Color.Yellow, System.Drawing.Color.Red };
@@ -3054,7 +3054,7 @@ namespace TrajectoryViewer.ViewModel
             // The bitmap width is bmapwidth + 1, so that both ends of the gradient (0 and
             // bmapwidth) have a pixel.
             b = new System.Drawing.Bitmap(bmapwidth + 1, 1);
-            System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(b);
+            using System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(b);
             g.FillRectangle(gradient, new System.Drawing.RectangleF(0, 0, b.Width, b.Height));
             for (int i = 0; i <= bmapwidth; i++)
             {
@@ -3346,6 +3346,7 @@ namespace TrajectoryViewer.ViewModel
             catch (Exception e)
             {
                 IsBusy = false;
+                OnError(e.Message, Level.Error);
             }
 
             IsBusy = false;
@@ -3370,7 +3371,7 @@ namespace TrajectoryViewer.ViewModel
                 int indexGuide = -1;
                 for (int i = 0; i < RenderableSeries.Count; i++)
                 {
-                    if (RenderableSeries[i].DataSeries.SeriesName == "Guide")
+                    if (RenderableSeries[i].DataSeries?.SeriesName == "Guide")
                     {
                         indexGuide = i;
                     }
@@ -3521,6 +3522,7 @@ namespace TrajectoryViewer.ViewModel
             FileName = e.Filename;
             Microvectors = e.Microvectors;
             _extrema = e.Extrema;
+            SetColorMapExtrema();
             Data = e.Data;
             ConfigInfoText = "";
             for (int i = 0; i < _model.ConfigInfoList.Count; i++)
@@ -4905,8 +4907,8 @@ namespace TrajectoryViewer.ViewModel
                     _ctsDisplayData.Cancel();
                 }
 
-                RefreshView();
                 SetColorMapExtrema();
+                RefreshView();
             }
             catch (OperationCanceledException)
             {
@@ -5295,7 +5297,8 @@ namespace TrajectoryViewer.ViewModel
             try
             {
                 bool includeLegends = false;
-                SciChartSurface.ExportToFile(output, SciChart.Core.ExportType.Png, includeLegends);
+                SciChart.Core.ExportType exportType = extension == ".bmp" ? SciChart.Core.ExportType.Bmp : extension == ".jpg" ? SciChart.Core.ExportType.Jpeg : SciChart.Core.ExportType.Png;
+                SciChartSurface.ExportToFile(output, exportType, includeLegends);
                 
                 message = "Fille image exported as \n" + output + "\n";
             }
