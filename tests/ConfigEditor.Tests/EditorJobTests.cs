@@ -47,6 +47,9 @@ namespace ConfigEditor.Tests
             Assert.Equal(8, navigation.Items.Count());
             Assert.All(navigation.Items, x => Assert.IsType(x.PropertyType, x.Item));
             Assert.Same(configuration.GeneralConfig, navigation.Item);
+            // a cleared selection falls back to the first section
+            navigation.Current = null;
+            Assert.Same(configuration.GeneralConfig, navigation.Item);
             Assert.False(configuration.HasChanges);
             Assert.Empty(configuration.Save(new MemoryStream()));
         }
@@ -129,8 +132,10 @@ namespace ConfigEditor.Tests
             var configuration = NewConfiguration();
             configuration.ScanDeviceConfig.ScanDevices.First().Alignment.Offset.X = 1.5;
 
-            var offset = Element(Saved(configuration), "ScanDeviceConfig", "ScanDevice", "Alignment", "Offset");
-            Assert.Equal("1.5", (string)offset.Attribute("X"));
+            var device = Element(Saved(configuration), "ScanDeviceConfig", "ScanDevice");
+            Assert.Equal("1.5", (string)Element(device, "Alignment", "Offset").Attribute("X"));
+            // a device without a name stays without one
+            Assert.Null(device.Attribute("Name"));
         }
 
         [Fact]

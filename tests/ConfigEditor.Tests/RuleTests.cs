@@ -87,6 +87,23 @@ namespace ConfigEditor.Tests
         }
 
         [Fact]
+        public void LengthVelocityCurve_OrderSkipsHalfFilledRowsAndAMissingCurveIsNoError()
+        {
+            var curve = new CharacteristicCurveLengthVelTypeViewModel(null, 0);
+            foreach (var point in new[] { new[] { 1.0, 100 }, new[] { 2.0, 50 }, new[] { 3.0, 60 } })
+            {
+                curve.DataPoint.Last().Length = point[0];
+                curve.DataPoint.Last().Velocity = point[1];
+            }
+            curve.DataPoint[1].Velocity = null;
+            Assert.True(curve.Chart.IsValid);
+            curve.DataPoint[2].Velocity = 200;
+            Assert.False(curve.Chart.IsValid);
+
+            Assert.Null(Check(new HeuristicConfigTypeViewModel(new HeuristicConfigType().InitNew(0), 0, 0)));
+        }
+
+        [Fact]
         public void LaserChannels_KeepOnlyAllowedCombinationsActive()
         {
             var control = EditorJobTests.NewConfiguration().LaserConfig.AutomaticLaserControl;
@@ -156,6 +173,9 @@ namespace ConfigEditor.Tests
             ((DurationViewModel)sequence.Commands.Last(x => x.CommandType != null).CommandValue).Value = 5;
             sequence.Commands.Last().CommandType = ItemsChoiceType.SetExt1DigitalOut;
             ((DigitalOutTypeViewModel)sequence.Commands.Last(x => x.CommandType != null).CommandValue).Value = "0x3";
+
+            // the untyped entry row has nothing to be invalid
+            Assert.True(sequence.Commands.Last().IsValid());
 
             var stream = new MemoryStream();
             Assert.Empty(configuration.Save(stream));

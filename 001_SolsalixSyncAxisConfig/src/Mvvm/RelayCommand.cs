@@ -323,7 +323,7 @@ namespace Solsalix.SyncAxisConfig.Mvvm
         [DebuggerStepThrough]
         public void VerifyPropertyName(string propertyName)
         {
-            if (propertyName != null && GetPropertyName(() => propertyName) == null)
+            if (propertyName != null && TypeDescriptor.GetProperties(this)[propertyName] == null)
             {
                 string msg = ("Invalid property name: " + propertyName);
                 Debug.Fail(msg);

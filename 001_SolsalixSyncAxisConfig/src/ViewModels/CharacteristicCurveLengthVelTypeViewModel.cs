@@ -92,16 +92,17 @@ namespace Solsalix.SyncAxisConfig.ViewModels
         private void ValidateDataPoints()
         {
             Chart.IsValid=dataPoint.Count(x=>x.IsSpecified)>=2;
-            // Each fully filled row is checked against the row before it. For example, lengths 1,
-            // 2, 3 with velocities 100, 80, 80 pass. Lengths 2 then 2 fail, and so do velocities
-            // 80 then 90.
+            // Each fully filled row is checked against the last fully filled row before it. For
+            // example, lengths 1, 2, 3 with velocities 100, 80, 80 pass. Lengths 2 then 2 fail, and
+            // so do velocities 80 then 90.
             if(dataPoint.Count>2)
                 for(int i=1; i<dataPoint.Count; i++)
                 {
-                    if(dataPoint[i].Length.HasValue && dataPoint[i].Velocity.HasValue)
+                    var previous=dataPoint.Take(i).LastOrDefault(x=>x.IsSpecified);
+                    if(previous!=null && dataPoint[i].Length.HasValue && dataPoint[i].Velocity.HasValue)
                     {
-                        if(dataPoint[i].Length.Value<=dataPoint[i-1].Length.Value ||
-                            dataPoint[i].Velocity.Value>dataPoint[i-1].Velocity.Value)
+                        if(dataPoint[i].Length.Value<=previous.Length.Value ||
+                            dataPoint[i].Velocity.Value>previous.Velocity.Value)
                         {
                             Chart.IsValid=false;
                             break;
@@ -117,9 +118,10 @@ namespace Solsalix.SyncAxisConfig.ViewModels
 
         public void AddNew()
         {
-            // Adds a row only when no unspecified row exists, so calling this repeatedly never
-            // stacks up blank rows.
-            if(!dataPoint.Any(x=>!x.IsSpecified))
+            // Adds a row only when the list is empty or its last row is filled, so calling this
+            // repeatedly never stacks up blank rows, and a half-filled middle row does not stop new
+            // entries.
+            if(dataPoint.Count==0 || dataPoint[dataPoint.Count-1].IsSpecified)
                 dataPoint.Add(new DataPointLengthVelTypeViewModel(null));
         }
 

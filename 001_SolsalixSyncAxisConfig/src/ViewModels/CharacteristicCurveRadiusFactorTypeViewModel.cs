@@ -95,8 +95,9 @@ namespace Solsalix.SyncAxisConfig.ViewModels
 
         public void AddNew()
         {
-            // Never adds a second empty row.
-            if (!this.dataPoint.Any(x => !x.IsSpecified))
+            // Adds a blank row only when the list is empty or its last row is filled, so repeated
+            // calls never stack empty rows and a half-filled middle row cannot block the entry slot.
+            if (this.dataPoint.Count == 0 || this.dataPoint[this.dataPoint.Count - 1].IsSpecified)
             {
                 this.dataPoint.Add(new RadiusFactorTypeDataPointViewModel(null));
             }

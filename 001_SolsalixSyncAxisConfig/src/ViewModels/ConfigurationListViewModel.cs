@@ -115,7 +115,7 @@ namespace Solsalix.SyncAxisConfig.ViewModels
         {
             // FileMode.Open throws if the file is missing, and nothing here catches it, unlike the
             // stream overload.
-            using(FileStream fileToOpen=new FileStream(fn, FileMode.Open))
+            using(FileStream fileToOpen=new FileStream(fn, FileMode.Open, FileAccess.Read))
                 OpenFile(fileToOpen,fn);
         }
 
@@ -132,7 +132,7 @@ namespace Solsalix.SyncAxisConfig.ViewModels
                 if(item==Current)
                     Current=null;
                 configurationItems.Remove(item);
-                if(Current==null)
+                if(current==null)
                 {
                     Current=configurationItems.LastOrDefault();
                 }
@@ -178,7 +178,7 @@ namespace Solsalix.SyncAxisConfig.ViewModels
                 configurationItems.Remove(item);
                 // After the current item is removed, the last remaining item becomes current, or
                 // null once the list is empty.
-                if(Current==null)
+                if(current==null)
                 {
                     Current=configurationItems.LastOrDefault();
                 }

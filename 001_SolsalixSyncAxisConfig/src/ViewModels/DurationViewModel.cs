@@ -35,8 +35,8 @@ namespace Solsalix.SyncAxisConfig.ViewModels
 
         public override void Validate()
         {
-            // Zero and negative values are never range-checked; zero means unset, as Model shows.
-            if (this.value > 0.0)
+            // Zero is never range-checked; zero means unset, as Model shows.
+            if (this.value != 0.0)
             {
                 if (this.value < this.Minimum)
                     this.AddError("Value", string.Format("Must be greater or eaqual to {0}", this.Minimum));

@@ -25,9 +25,9 @@ namespace Solsalix.SyncAxisConfig.ViewModels
             _index = index;
             this.model = model ?? new HeuristicConfigType();
 
-            // Reads the list from the argument, not the substituted default, so a null model
-            // throws here; the index must lie within the list.
-            if (model.DynamicReductionFunctions.DynamicReductionFunction != null)
+            // Without a list, as in the substituted default, no curve is built; the index must lie
+            // within the list.
+            if (this.model.DynamicReductionFunctions?.DynamicReductionFunction != null)
                 dynamicReductionFunction = new CharacteristicCurveLengthVelTypeViewModel(this.model.DynamicReductionFunctions.DynamicReductionFunction[_index], hierarchyLevel + 1);
         }
 
@@ -35,27 +35,26 @@ namespace Solsalix.SyncAxisConfig.ViewModels
         {
             StringBuilder sb = new StringBuilder();
             sb.Append(MakeErrorString());
-            // The dynamic reduction function is always consulted here and in the overrides below,
-            // so it must have been built in the constructor.
-            sb.Append(MakeErrorString("Dynamic Reduction Function", dynamicReductionFunction.GetError()));
+            // Here and in the overrides below a model without a list has no curve to consult.
+            sb.Append(MakeErrorString("Dynamic Reduction Function", dynamicReductionFunction?.GetError()));
             return sb.ToString();
         }
 
         public override bool IsValid()
         {
-            return base.IsValid() && dynamicReductionFunction.IsValid();
+            return base.IsValid() && (dynamicReductionFunction == null || dynamicReductionFunction.IsValid());
         }
 
         public override void UpdateModel()
         {
             base.UpdateModel();
-            dynamicReductionFunction.UpdateModel();
+            dynamicReductionFunction?.UpdateModel();
         }
 
         public override void Validate()
         {
             base.Validate();
-            dynamicReductionFunction.Validate();
+            dynamicReductionFunction?.Validate();
         }
 
         public Model.Entities.HeuristicConfigType Model

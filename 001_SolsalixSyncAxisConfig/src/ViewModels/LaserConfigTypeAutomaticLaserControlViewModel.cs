@@ -331,7 +331,7 @@ namespace Solsalix.SyncAxisConfig.ViewModels
             if (!analogOut1.IsValid())
                 sb.Append(base.MakeErrorString("AnalogOut1", this.analogOut1.GetError()));
             if (!analogOut2.IsValid())
-                sb.Append(base.MakeErrorString("AnalogOut", this.analogOut2.GetError()));
+                sb.Append(base.MakeErrorString("AnalogOut2", this.analogOut2.GetError()));
             if (!halfPeriod.IsValid())
                 sb.Append(base.MakeErrorString("HalfPeriod", this.halfPeriod.GetError()));
             if (!pulseLength.IsValid())

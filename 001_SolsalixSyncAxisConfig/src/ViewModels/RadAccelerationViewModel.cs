@@ -92,8 +92,8 @@ namespace Solsalix.SyncAxisConfig.ViewModels
                 {
                     Validate(() => Value);
                 }
-                // The unrounded input goes to the model, while the field keeps the rounded value.
-                model.Value = value.GetValueOrDefault();
+                // The model gets the rounded value the field keeps.
+                model.Value = this.value.GetValueOrDefault();
             }
         }
 

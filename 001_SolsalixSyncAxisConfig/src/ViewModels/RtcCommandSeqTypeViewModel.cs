@@ -153,7 +153,7 @@ namespace Solsalix.SyncAxisConfig.ViewModels
 
 		/// <summary>
 		/// Each command's model is refreshed before it is checked, so validation sees current
-		/// values; if the base check fails, true is still returned without checking the commands.
+		/// values; if the base check fails, false is returned without checking the commands.
 		/// </summary>
 		public override bool IsValid()
 		{
@@ -165,8 +165,9 @@ namespace Solsalix.SyncAxisConfig.ViewModels
 					if (!command.CommandValue.IsValid())
 						return false;
 				}
+				return true;
 			}
-			return true;
+			return false;
 		}
 
 		#endregion

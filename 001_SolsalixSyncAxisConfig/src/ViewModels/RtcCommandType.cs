@@ -99,8 +99,8 @@ namespace Solsalix.SyncAxisConfig.ViewModels
 
         public override bool IsValid()
         {
-            // Assumes commandValue is set; an entry without a type throws here.
-            return base.IsValid() && commandValue.IsValid();
+            // An entry without a type has no value to check.
+            return base.IsValid() && (commandValue == null || commandValue.IsValid());
         }
 
         #region Remove Command Type.

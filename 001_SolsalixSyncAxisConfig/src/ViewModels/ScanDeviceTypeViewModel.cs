@@ -48,7 +48,7 @@ namespace Solsalix.SyncAxisConfig.ViewModels
             this.correctionFileList.PropertyChanged += OnCorrectionFileListChanged;
             // Assigning through the setter normalises the name: when NameSpecified is false it
             // clears Name to the enum default.
-            this.Name = this.model.Name;
+            this.Name = this.model.NameSpecified ? this.model.Name : (ScanDeviceNameType?)null;
 
             if (this.model.Alignment != null)
             {

@@ -73,6 +73,7 @@ namespace Solsalix.SyncAxisConfig.ViewModels
             var sb = new StringBuilder();
             sb.Append(MakeErrorString());
             sb.Append(MakeErrorString("Delay", delay.GetError()));
+            sb.Append(MakeErrorString("CTIME", ctime.GetError()));
             sb.Append(MakeErrorString("Stages", stageList.GetError()));
             return sb.ToString();
         }

@@ -36,9 +36,8 @@ namespace Solsalix.SyncAxisConfig.ViewModels
 
         public override void Validate()
         {
-            // Only positive values are range-checked; a negative shift is never checked against
-            // Minimum.
-            if (this.value > 0.0)
+            // Zero is never range-checked; with a positive Minimum it means unset, as Model shows.
+            if (this.value != 0.0)
             {
                 if (this.value < this.Minimum)
                     this.AddError("Value", string.Format("Must be greater or eaqual to {0}", this.Minimum));

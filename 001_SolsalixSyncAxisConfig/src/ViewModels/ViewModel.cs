@@ -71,9 +71,8 @@ namespace Solsalix.SyncAxisConfig.ViewModels
                 var remaining = ipAdresses.ToList();
                 remaining.Remove(address);
                 this.IPAddresses = remaining;
-                // Overwrites the filtered array written by the setter with the full list, blanks
-                // included.
-                model.IPAddress = ipAdresses.ToArray();
+                // Writes the list again, blanks dropped as in the setter.
+                model.IPAddress = ipAdresses.Where(x => !String.IsNullOrWhiteSpace(x)).ToArray();
             }
         }
         #endregion properties

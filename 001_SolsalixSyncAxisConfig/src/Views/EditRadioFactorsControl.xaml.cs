@@ -133,7 +133,7 @@ namespace Solsalix.SyncAxisConfig.Views
                         // Any mix of space, tab, colon or semicolon separates the two numbers;
                         // extra fields after the second are ignored, and a blank line throws,
                         // which rejects the whole file.
-                        string[] p = s.Split(new char[] { ' ', '\t', ':', ';' });
+                        string[] p = s.Split(new char[] { ' ', '\t', ':', ';' }, StringSplitOptions.RemoveEmptyEntries);
                         points.Add(new CharacteristicCurveRadiusFactorTypeDataPoint(double.Parse(p[0], CultureInfo.InvariantCulture), double.Parse(p[1], CultureInfo.InvariantCulture)));
                     }
                     // The file is parsed fully before the list is cleared, so a bad line leaves

@@ -167,9 +167,9 @@ namespace Solsalix.SyncAxisConfig.Views
                     while ((s = sw.ReadLine()) != null)
                     {
                         // Space, tab, colon and semicolon all split fields, so "10;0.5" and "10
-                        // 0.5" both read as velocity 10, factor 0.5. Two separators in a row give
-                        // an empty field, and the parse then throws.
-                        string[] p = s.Split(new char[] { ' ', '\t', ':', ';' });
+                        // 0.5" both read as velocity 10, factor 0.5. Two separators in a row count
+                        // as one.
+                        string[] p = s.Split(new char[] { ' ', '\t', ':', ';' }, StringSplitOptions.RemoveEmptyEntries);
                         points.Add(new CharacteristicCurveVelocityFactorTypeDataPoint(double.Parse(p[0], CultureInfo.InvariantCulture), double.Parse(p[1], CultureInfo.InvariantCulture)));
                     }
 
