@@ -1,5 +1,5 @@
 /*
- * Stand-in for the scan controller's native library, the device driver that 002_part/src/syncAXIS.cs
+ * Stand-in for the scan controller's native library, the device driver that syncAXIS/src/syncAXIS.cs
  * (through syncAXISPINVOKE) calls into. The real library drives the hardware and is not part of this
  * repository; this small C library exports the same entry points so that the wrapper, its example and
  * its tests run on any machine. It really keeps state, nothing is hard-wired:
@@ -16,7 +16,7 @@
  *    that slsc_ctrl_get_error_count / slsc_ctrl_get_error read back (the newest 32; older ones give way);
  *  - at most 64 jobs wait for execution: slsc_list_begin refuses another with a nonzero code and an error.
  * Not modelled: hardware I/O (laser, analog/digital outputs, correction files are only accepted),
- * simulation output files, input buffer limits. Enum values match the C# enums in 002_part/src.
+ * simulation output files, input buffer limits. Enum values match the C# enums in syncAXIS/src.
  */
 #include <math.h>
 #include <stdarg.h>
