@@ -58,9 +58,8 @@ namespace Solsalix.SyncAxisConfig.Model
         /// <returns>Returns the new instance.</returns>
         public static ScanDeviceConfigType NewScanDeviceConfig()
         {
-            var config = new ScanDeviceConfigType();
             // InitNew returns the instance itself, so its result can be returned directly.
-            return config.InitNew();
+            return new ScanDeviceConfigType().InitNew();
         }
 
         /// <summary>Instanciates new laser device configuration instance.</summary>
@@ -85,7 +84,7 @@ namespace Solsalix.SyncAxisConfig.Model
         {
             // A new stage configuration always starts with exactly one stage, built by
             // StageType.CreateNew.
-            var config = new StageConfigType()
+            return new StageConfigType()
             {
                 StageList = new StageListType()
                 {
@@ -95,7 +94,6 @@ namespace Solsalix.SyncAxisConfig.Model
                     }
                 }
             };
-            return config;
         }
 
         /// <summary>Instanciates new IO initialisation configuration instance.</summary>

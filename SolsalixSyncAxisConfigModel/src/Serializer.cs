@@ -50,9 +50,9 @@ namespace Solsalix.SyncAxisConfig.Model
         /// <returns>Returns the serialized string.</returns>
         public static string SerializeToString(Configuration configuration, bool serializeDefaultAttributes)
         {
-            using (var stream = new StreamReader(Serialize(configuration, serializeDefaultAttributes, null)))
+            using (var reader = new StreamReader(Serialize(configuration, serializeDefaultAttributes, null)))
             {
-                return stream.ReadToEnd();
+                return reader.ReadToEnd();
             }
         }
 

@@ -260,8 +260,7 @@ namespace Solsalix.SyncAxisConfig.Model
                 var isAttribute = property.GetCustomAttribute<XmlAttributeAttribute>(true) != null;
                 var isText = property.GetCustomAttribute<XmlTextAttribute>(true) != null;
                 withOverrides.Add(type);
-                var attr = isText ? attributesWithDefaultAsText : isAttribute ? attributesWithDefaultAsAttribute : attributesWithDefault;
-                overrides.Add(type, property.Name, attr);
+                overrides.Add(type, property.Name, isText ? attributesWithDefaultAsText : isAttribute ? attributesWithDefaultAsAttribute : attributesWithDefault);
             }
 
             // Public fields with a DefaultValue keep the attribute, text or element form they were
