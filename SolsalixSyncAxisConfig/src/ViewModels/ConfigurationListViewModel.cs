@@ -188,18 +188,18 @@ namespace Solsalix.SyncAxisConfig.ViewModels
 
         public void OpenContainingFolder(ConfigurationViewModel item)
         {
-            string returnVal="";
+            string folder="";
             // Files never saved fall back to the working directory. The path is quoted so spaces
             // survive as one argument.
             if (!File.Exists(item.FileName)) 
             {
-                returnVal = System.IO.Directory.GetCurrentDirectory();
+                folder = System.IO.Directory.GetCurrentDirectory();
             }
             else 
             {
-                returnVal=Path.GetDirectoryName(item.FileName);
+                folder=Path.GetDirectoryName(item.FileName);
             }
-            Process.Start("explorer.exe", "\""+returnVal+"\"");
+            Process.Start("explorer.exe", "\""+folder+"\"");
         }
 
         public string GetFilepath(ConfigurationViewModel item)
@@ -286,8 +286,7 @@ namespace Solsalix.SyncAxisConfig.ViewModels
             // save. Names are compared ignoring case.
             if(fn!=null && Items.Any(x => fn.Equals(x.FileName,StringComparison.CurrentCultureIgnoreCase)))
             {
-                var v=Items.FirstOrDefault(x => fn.Equals(x.FileName,StringComparison.CurrentCultureIgnoreCase));
-                Current=v;
+                Current=Items.FirstOrDefault(x => fn.Equals(x.FileName,StringComparison.CurrentCultureIgnoreCase));
                 Remove(Current);
             }
             if(stream!=null)
@@ -302,8 +301,7 @@ namespace Solsalix.SyncAxisConfig.ViewModels
                         // twice.
                         if(fn!=null && Items.Any(x => fn.Equals(x.FileName,StringComparison.CurrentCultureIgnoreCase)))
                         {
-                            var v=Items.FirstOrDefault(x => fn.Equals(x.FileName,StringComparison.CurrentCultureIgnoreCase));
-                            configurationItems.Remove(v);
+                            configurationItems.Remove(Items.FirstOrDefault(x => fn.Equals(x.FileName,StringComparison.CurrentCultureIgnoreCase)));
                         }
                         ConfigurationViewModel newConfiguration=new ConfigurationViewModel(config,fn);
                         configurationItems.Add(newConfiguration);

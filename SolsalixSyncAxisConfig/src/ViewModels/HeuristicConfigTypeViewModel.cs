@@ -94,7 +94,7 @@ namespace Solsalix.SyncAxisConfig.ViewModels
                 // The edited curve is put back into its own slot of the shared list.
                 model.DynamicReductionFunctions.DynamicReductionFunction[_index] = dynamicReductionFunction.Model;
                 // A null property name tells bindings that every property may have changed.
-                OnNotifyPropertyChanged((string)null);
+                OnNotifyPropertyChanged(null);
             }
             else
                 dynamicReductionFunction.Undo();
