@@ -434,17 +434,17 @@ class syncAXISPINVOKE {
   public static extern uint slsc_util_reset_pcie(string PathToProgramFile);
 
   [DllImport("syncAXIS")]
-  public static extern void delete_VersionInfo(HandleRef jarg1);
+  public static extern void delete_VersionInfo(HandleRef Version);
 
   [DllImport("syncAXIS")]
-  public static extern uint VersionInfo_Major_get(HandleRef jarg1);
+  public static extern uint VersionInfo_Major_get(HandleRef Version);
 
   [DllImport("syncAXIS")]
-  public static extern uint VersionInfo_Minor_get(HandleRef jarg1);
+  public static extern uint VersionInfo_Minor_get(HandleRef Version);
 
   [DllImport("syncAXIS")]
-  public static extern uint VersionInfo_Revision_get(HandleRef jarg1);
+  public static extern uint VersionInfo_Revision_get(HandleRef Version);
 
   [DllImport("syncAXIS")]
-  public static extern void delete_slsc_TrajectoryConfig(HandleRef jarg1);
+  public static extern void delete_slsc_TrajectoryConfig(HandleRef TrajConfig);
 }
