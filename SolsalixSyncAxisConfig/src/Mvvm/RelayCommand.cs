@@ -325,8 +325,7 @@ namespace Solsalix.SyncAxisConfig.Mvvm
         {
             if (propertyName != null && TypeDescriptor.GetProperties(this)[propertyName] == null)
             {
-                string msg = ("Invalid property name: " + propertyName);
-                Debug.Fail(msg);
+                Debug.Fail("Invalid property name: " + propertyName);
 
                 throw new ArgumentException(propertyName);
             }

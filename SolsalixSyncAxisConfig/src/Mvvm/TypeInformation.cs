@@ -23,8 +23,7 @@ namespace Solsalix.SyncAxisConfig.Mvvm
             // Caption.Length gives "Length". Method calls or constants give null.
             if (lambda.Body.NodeType == ExpressionType.MemberAccess)
             {
-                string name = ((MemberExpression)lambda.Body).Member.Name;
-                return name;
+                return ((MemberExpression)lambda.Body).Member.Name;
             }
             return null;
         }

@@ -71,16 +71,16 @@ namespace Solsalix.SyncAxisConfig.ViewModels
         /// </summary>
         private void FPulseKillerLength_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            var q = sender as DurationViewModel;
-            if (q != null)
-                this.HasFPulseKillerLength = q.Value.HasValue;
+            var duration = sender as DurationViewModel;
+            if (duration != null)
+                this.HasFPulseKillerLength = duration.Value.HasValue;
         }
 
         private void QSwitchDelay_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            var q = sender as DurationViewModel;
-            if (q != null)
-                this.HasQSwitchDelay = q.Value.HasValue;
+            var duration = sender as DurationViewModel;
+            if (duration != null)
+                this.HasQSwitchDelay = duration.Value.HasValue;
         }
 
         public LaserConfigType Model { get { return this.model; } }
@@ -227,7 +227,7 @@ namespace Solsalix.SyncAxisConfig.ViewModels
             }
             set
             {
-                this.model.LaserMode = value == null ? (string)null : value.ToString();
+                this.model.LaserMode = value == null ? null : value.ToString();
 
                 Validate(() => this.LaserMode);
             }

@@ -43,7 +43,7 @@ namespace Solsalix.SyncAxisConfig.ViewModels
             // The model is filled only when its Value is null. A value already there, including an
             // invalid one, is left unchanged.
             if (this.model.Value == null)
-                this.model.Value = this.Value == null ? (string)null : this.Value.ToString();
+                this.model.Value = this.Value;
             base.UpdateModel();
         }
 

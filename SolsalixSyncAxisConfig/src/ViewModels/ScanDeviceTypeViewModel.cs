@@ -275,7 +275,7 @@ namespace Solsalix.SyncAxisConfig.ViewModels
         {
             // Returns null while the section is switched off, even though the cached view model is
             // kept.
-            get { return HasAlignment == false ? (TransformationTypeViewModel)null : alignment; }
+            get { return HasAlignment == false ? null : alignment; }
         }
 
         public bool ShowBasePartDisplacement
@@ -319,7 +319,7 @@ namespace Solsalix.SyncAxisConfig.ViewModels
         public TransformationTypeViewModel BasePartDisplacement
         {
             // Null while the section is switched off, so the view can hide it.
-            get { return HasBasePartDisplacement == false ? (TransformationTypeViewModel)null : basePartDisplacement; }
+            get { return HasBasePartDisplacement == false ? null : basePartDisplacement; }
         }
 
         #endregion

@@ -83,7 +83,7 @@ namespace Solsalix.SyncAxisConfig.ViewModels
 
         private void AddIpAddress(object parameter)
         {
-            var newAddress = CurrentIpAddress?.ToString();
+            var newAddress = CurrentIpAddress;
 
             if(newAddress != null && new IPAddressAttribute().IsValid(newAddress))
             {
@@ -114,7 +114,7 @@ namespace Solsalix.SyncAxisConfig.ViewModels
         {
             var newAddress = CurrentIpAddress;
             if(newAddress != null &&
-                newAddress.ToString().Count(x => x == '.') == 3 &&  
+                newAddress.Count(x => x == '.') == 3 &&  
                 new IPAddressAttribute().IsValid(CurrentIpAddress)
             )
             {

@@ -201,8 +201,7 @@ namespace Solsalix.SyncAxisConfig.Views
 
         private void OnPaste(object sender, RoutedEventArgs e)
         {
-            var text = Clipboard.GetText(TextDataFormat.Text);
-            this.Paste(text);
+            this.Paste(Clipboard.GetText(TextDataFormat.Text));
         }
 
         private void Image_PreviewMouseDown(object sender, MouseButtonEventArgs e)

@@ -65,9 +65,7 @@ namespace Solsalix.SyncAxisConfig.Views
                 ofd.RestoreDirectory = true;
 
                 // Display OpenFileDialog by calling ShowDialog method 
-                DialogResult result = ofd.ShowDialog();
-
-                if (result == DialogResult.OK)
+                if (ofd.ShowDialog() == DialogResult.OK)
                 {
                     // get the Filename that was selected
                     string Filename = ofd.FileName;
@@ -91,9 +89,7 @@ namespace Solsalix.SyncAxisConfig.Views
                     sfd.RestoreDirectory = true;
 
                     // Display SaveFileDialog by calling ShowDialog method
-                    DialogResult result = sfd.ShowDialog();
-
-                    if (result == DialogResult.OK)
+                    if (sfd.ShowDialog() == DialogResult.OK)
                     {
                         // get the Filename that was selected
                         string Filename = sfd.FileName;
@@ -159,12 +155,12 @@ namespace Solsalix.SyncAxisConfig.Views
         {
             try
             {
-                using (StreamReader sw = File.OpenText(path))
+                using (StreamReader sr = File.OpenText(path))
                 {
                     List<CharacteristicCurveVelocityFactorTypeDataPoint> points = new List<CharacteristicCurveVelocityFactorTypeDataPoint>();
 
                     string s;
-                    while ((s = sw.ReadLine()) != null)
+                    while ((s = sr.ReadLine()) != null)
                     {
                         // Space, tab, colon and semicolon all split fields, so "10;0.5" and "10
                         // 0.5" both read as velocity 10, factor 0.5. Two separators in a row count
@@ -213,11 +209,10 @@ namespace Solsalix.SyncAxisConfig.Views
         {
             if (e.Data.GetDataPresent(DataFormats.FileDrop))
             {
-                string[] sourceRootPath = (string[])e.Data.GetData(DataFormats.FileDrop);
+                string[] paths = (string[])e.Data.GetData(DataFormats.FileDrop);
 
                 // Only the first dropped file is read; any others are ignored.
-                string path = sourceRootPath[0];
-                HandleFileOpen(path);
+                HandleFileOpen(paths[0]);
             }
         }
 
@@ -283,10 +278,10 @@ namespace Solsalix.SyncAxisConfig.Views
                 VelocityFactorTypeDataPointViewModel target = (sender as FrameworkElement).DataContext as VelocityFactorTypeDataPointViewModel;
                 if (source != null && target != null && ReferenceEquals(target, source) == false)
                 {
-                    var Target = this.Root.DataContext as ObservableCollectionAddRange<VelocityFactorTypeDataPointViewModel>;
+                    var originalList = this.Root.DataContext as ObservableCollectionAddRange<VelocityFactorTypeDataPointViewModel>;
 
-                    var sourceIndex = Target.IndexOf(source);
-                    var targetIndex = Target.IndexOf(target);
+                    var sourceIndex = originalList.IndexOf(source);
+                    var targetIndex = originalList.IndexOf(target);
 
                     // When the drop lands on the trailing entry row, the point goes just in front
                     // of it, so the entry row stays last.
@@ -295,8 +290,8 @@ namespace Solsalix.SyncAxisConfig.Views
 
                     // Removing first moves later items down by one; because of this, dragging down
                     // lands the point one place above the target's old index.
-                    Target.RemoveAt(sourceIndex);
-                    Target.Insert(targetIndex, source);
+                    originalList.RemoveAt(sourceIndex);
+                    originalList.Insert(targetIndex, source);
                 }
             }
         }

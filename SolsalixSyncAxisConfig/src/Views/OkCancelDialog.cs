@@ -29,8 +29,7 @@ namespace Solsalix.SyncAxisConfig.Views
         // set only when the data are valid.
         if (_chartViewModel.IsValid == false)
         {
-          string caption = "Invalid Data";
-          MessageBox.Show(_chartViewModel.ErrorText, caption, MessageBoxButton.OK, MessageBoxImage.Hand);
+          MessageBox.Show(_chartViewModel.ErrorText, "Invalid Data", MessageBoxButton.OK, MessageBoxImage.Hand);
           return;
         }
         else
