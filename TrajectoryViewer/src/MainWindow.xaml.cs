@@ -60,18 +60,14 @@ namespace TrajectoryViewer
 
         private void RestoreSettings()
         {
-            var dataType = Settings.Default.DataType;
-            var deviceType = Settings.Default.DeviceType;
-            var JumpType = Settings.Default.JumpType;
-
             // A stored 1 restores Hide and a stored 2 restores Visualize. Any other value leaves
             // the current jump mode unchanged. The handlers use neither sender nor e, so passing
             // null is accepted.
-            if (Settings.Default.JumpType == 1)
+            if (Settings.Default.JumpType == (int)JumpType.Hide)
             {
                 rbSegmentTypeHideJumps_Clicked(null, null);
             }
-            else if (Settings.Default.JumpType == 2)
+            else if (Settings.Default.JumpType == (int)JumpType.Visualize)
             {
                 rbSegmentTypeVisualizeJumps_Clicked(null, null);
             }

@@ -204,7 +204,7 @@ namespace TrajectoryViewer.Model
             double funcCoef = (double)(JobFunctionEnd - JobFunctionStart) / (double)(JobFunctionMax - JobFunctionMin);
             // Time share is taken against DataTimeMax alone, not Max minus Min, so it assumes
             // recorded time starts at zero; e.g. 2 s to 5 s of a 10 s file gives 0.3.
-            double timeCoef = (double)(DataTimeEnd - DataTimeStart) / (double)DataTimeMax;
+            double timeCoef = (DataTimeEnd - DataTimeStart) / DataTimeMax;
 
             // The smaller of the two shares wins; e.g. job functions 100 to 300 of 0 to 1000 (0.2)
             // against a time share of 0.3 gives 0.2.
@@ -266,10 +266,10 @@ namespace TrajectoryViewer.Model
             
 
             // Delays are held in seconds and shown in milliseconds; e.g. 0.0012 s shows as 1.2.
-            output += "Scanner Delay (ms): \t" + ((double)ScannerDelay * 1000.0).ToString() + "\n";
-            output += "Stage Delay (ms): \t\t" + ((double)StageDelay * 1000.0).ToString() + "\n";
-            output += "Stage Delay Shift (ms): \t" + ((double)StageDelayOffset * 1000.0).ToString() + "\n";
-            output += "Stage Delay Total (ms): \t" + ((double)StageDelayTotal * 1000.0).ToString() + "\n";
+            output += "Scanner Delay (ms): \t" + (ScannerDelay * 1000.0).ToString() + "\n";
+            output += "Stage Delay (ms): \t\t" + (StageDelay * 1000.0).ToString() + "\n";
+            output += "Stage Delay Shift (ms): \t" + (StageDelayOffset * 1000.0).ToString() + "\n";
+            output += "Stage Delay Total (ms): \t" + (StageDelayTotal * 1000.0).ToString() + "\n";
 
             output += "Mark Speed (mm/s): \t" + MarkSpeed.ToString() + "\n";
             output += "Jump Speed (mm/s): \t" + JumpSpeed.ToString() + "\n";

@@ -62,22 +62,22 @@ namespace TrajectoryViewer.ViewModel
                     var cyMin = yMin;
                     var cyMax = yMax;
 
-                    // Pixels per data unit on y; yxRatio is the same on x.
-                    var xyRatio = yActualHeight / yLength;
-                    var yxRatio = xActualWidth / xLength;
+                    // Pixels per data unit on y and on x.
+                    var yPixelsPerUnit = yActualHeight / yLength;
+                    var xPixelsPerUnit = xActualWidth / xLength;
 
                     // The smaller ratio governs, and the other axis is widened to match it.
                     // Example: 800 px x 400 px over 10 mm each gives 40 and 80 px/mm, so x spans
                     // 800/40 = 20 mm, padding 10 mm, 5 mm each side.
-                    if (xyRatio < yxRatio)
+                    if (yPixelsPerUnit < xPixelsPerUnit)
                     {
-                        var padding = (xActualWidth / xyRatio) - xLength;
+                        var padding = (xActualWidth / yPixelsPerUnit) - xLength;
                         cxMin -= padding / 2;
                         cxMax += padding / 2;
                     }
                     else
                     {
-                        var padding = (yActualHeight / yxRatio) - yLength;
+                        var padding = (yActualHeight / xPixelsPerUnit) - yLength;
                         cyMin -= padding / 2;
                         cyMax += padding / 2;
                     }

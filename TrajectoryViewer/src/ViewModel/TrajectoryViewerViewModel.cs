@@ -164,7 +164,7 @@ namespace TrajectoryViewer.ViewModel
         /// Source bitmap for colorArray. colorArray holds bmapwidth + 1 colours indexed
         /// 0..bmapwidth.
         /// </summary>
-        private System.Drawing.Bitmap b;
+        private System.Drawing.Bitmap gradientBitmap;
         private Color[] colorArray;
         private readonly int bmapwidth = 1000;
         private List<Color> colorList = new List<Color>();
@@ -3053,12 +3053,12 @@ namespace TrajectoryViewer.ViewModel
             gradient.InterpolationColors = colorBlend;
             // The bitmap width is bmapwidth + 1, so that both ends of the gradient (0 and
             // bmapwidth) have a pixel.
-            b = new System.Drawing.Bitmap(bmapwidth + 1, 1);
-            using System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(b);
-            g.FillRectangle(gradient, new System.Drawing.RectangleF(0, 0, b.Width, b.Height));
+            gradientBitmap = new System.Drawing.Bitmap(bmapwidth + 1, 1);
+            using System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(gradientBitmap);
+            g.FillRectangle(gradient, new System.Drawing.RectangleF(0, 0, gradientBitmap.Width, gradientBitmap.Height));
             for (int i = 0; i <= bmapwidth; i++)
             {
-                System.Drawing.Color pixel = b.GetPixel(i, 0);
+                System.Drawing.Color pixel = gradientBitmap.GetPixel(i, 0);
                 colorList.Add(Color.FromArgb(pixel.A, pixel.R, pixel.G, pixel.B));
             }
 
@@ -4166,12 +4166,12 @@ namespace TrajectoryViewer.ViewModel
 
             if (XmlLoaded)
             {
-                string index0Val = e.XmlParameter.LaserControlParameter1;
-                string index1Val = e.XmlParameter.LaserControlParameter2;
+                string parameter1XmlName = e.XmlParameter.LaserControlParameter1;
+                string parameter2XmlName = e.XmlParameter.LaserControlParameter2;
                 // Throws if the XML names a parameter missing from
                 // _LaserControlParameterXmlItemIndex.
-                LaserControlParameter1SelectedIndex = _LaserControlParameterXmlItemIndex[index0Val];
-                LaserControlParameter2SelectedIndex = _LaserControlParameterXmlItemIndex[index1Val];
+                LaserControlParameter1SelectedIndex = _LaserControlParameterXmlItemIndex[parameter1XmlName];
+                LaserControlParameter2SelectedIndex = _LaserControlParameterXmlItemIndex[parameter2XmlName];
                 LaserControlParameter1Label = _laserControlParameterListViewItems[LaserControlParameter1SelectedIndex];
                 LaserControlParameter2Label = _laserControlParameterListViewItems[LaserControlParameter2SelectedIndex];
             }
@@ -4277,12 +4277,12 @@ namespace TrajectoryViewer.ViewModel
             }
             else
             {
-                MinX = this.Options.View == ViewType.PathVelocity ? _extrema.MinColorMapValue[ColorMapChoices.NormVelocityCombined] : _extrema.Min.QueryY(DataTypeChosen, DataXYZType.X, DataDynamicsTypeChosen, HeadNumber, false); ;
-                MaxX = this.Options.View == ViewType.PathVelocity ? _extrema.MaxColorMapValue[ColorMapChoices.NormVelocityCombined] : _extrema.Max.QueryY(DataTypeChosen, DataXYZType.X, DataDynamicsTypeChosen, HeadNumber, false); ;
-                MinY = this.Options.View == ViewType.PathVelocity ? 0 : _extrema.Min.QueryY(DataTypeChosen, DataXYZType.Y, DataDynamicsTypeChosen, HeadNumber, false); ;
-                MaxY = this.Options.View == ViewType.PathVelocity ? 0 : _extrema.Max.QueryY(DataTypeChosen, DataXYZType.Y, DataDynamicsTypeChosen, HeadNumber, false); ;
-                MinZ = this.Options.View == ViewType.PathVelocity ? 0 : _extrema.Min.QueryY(DataTypeChosen, DataXYZType.Z, DataDynamicsTypeChosen, HeadNumber, false); ;
-                MaxZ = this.Options.View == ViewType.PathVelocity ? 0 : _extrema.Max.QueryY(DataTypeChosen, DataXYZType.Z, DataDynamicsTypeChosen, HeadNumber, false); ;
+                MinX = this.Options.View == ViewType.PathVelocity ? _extrema.MinColorMapValue[ColorMapChoices.NormVelocityCombined] : _extrema.Min.QueryY(DataTypeChosen, DataXYZType.X, DataDynamicsTypeChosen, HeadNumber, false);
+                MaxX = this.Options.View == ViewType.PathVelocity ? _extrema.MaxColorMapValue[ColorMapChoices.NormVelocityCombined] : _extrema.Max.QueryY(DataTypeChosen, DataXYZType.X, DataDynamicsTypeChosen, HeadNumber, false);
+                MinY = this.Options.View == ViewType.PathVelocity ? 0 : _extrema.Min.QueryY(DataTypeChosen, DataXYZType.Y, DataDynamicsTypeChosen, HeadNumber, false);
+                MaxY = this.Options.View == ViewType.PathVelocity ? 0 : _extrema.Max.QueryY(DataTypeChosen, DataXYZType.Y, DataDynamicsTypeChosen, HeadNumber, false);
+                MinZ = this.Options.View == ViewType.PathVelocity ? 0 : _extrema.Min.QueryY(DataTypeChosen, DataXYZType.Z, DataDynamicsTypeChosen, HeadNumber, false);
+                MaxZ = this.Options.View == ViewType.PathVelocity ? 0 : _extrema.Max.QueryY(DataTypeChosen, DataXYZType.Z, DataDynamicsTypeChosen, HeadNumber, false);
             }
         }
 
@@ -4290,7 +4290,7 @@ namespace TrajectoryViewer.ViewModel
         /// Returns null, which RefreshView skips, when the slot is DataXYZType.None, no data is
         /// loaded, or there are fewer than two samples. NoData slots still create a series.
         /// </summary>
-        private Task<LineRenderableSeriesViewModel> DrawPath(int taskNo, DataAxis dataAxis, Color pathColor, string key)
+        private Task<LineRenderableSeriesViewModel> DrawPath(int taskNo, DataAxis dataAxis, Color pathColor, string yAxisId)
         {
             int length;
 
@@ -4307,7 +4307,7 @@ namespace TrajectoryViewer.ViewModel
                     {
                         task = Task.Run(() =>
                         {
-                            return CreatePolygonTask(taskNo, pathColor, length, dataAxis, key, _progressPlotting);
+                            return CreatePolygonTask(taskNo, pathColor, length, dataAxis, yAxisId, _progressPlotting);
                         });
                     }
                 }
@@ -4322,7 +4322,7 @@ namespace TrajectoryViewer.ViewModel
         /// flags must only be tested after Task.WhenAll. Any exception is caught and an empty
         /// series is returned, so a failing slot never breaks the other slots.
         /// </summary>
-        private LineRenderableSeriesViewModel CreatePolygonTask(int taskNo, Color pathColor, int length, DataAxis dataAxis, String Key, IProgress<double> progress)
+        private LineRenderableSeriesViewModel CreatePolygonTask(int taskNo, Color pathColor, int length, DataAxis dataAxis, String yAxisId, IProgress<double> progress)
         {
             var token = _ctsDataChanged.Token;
             bool spotDistance = false;
@@ -4390,7 +4390,7 @@ namespace TrajectoryViewer.ViewModel
                 var dataSeries = new XyDataSeries<double, double>() { AcceptsUnsortedData = true };
 
                 renderSeries.StrokeThickness = _strokeThickness;
-                renderSeries.YAxisId = Key;
+                renderSeries.YAxisId = yAxisId;
                 renderSeries.IsSelected = true;
                 renderSeries.PaletteProvider = new LineSeriesPaletteProvider();
                 renderSeries.StyleKey = "PropertyStyles";
@@ -4517,8 +4517,8 @@ namespace TrajectoryViewer.ViewModel
                 // with min 0, max 2 and value 0.5: 0.25 · 1000 = 250, so colorArray[250] is used.
                 // When min equals max, a value at the limit gives 0/0 = NaN, which ValueToColor
                 // maps to the first colour.
-                double ValdivMaxValMinVal = (value - MinColorMapValue) / (MaxColorMapValue - MinColorMapValue);
-                ret = ValueToColor(ValdivMaxValMinVal * bmapwidth);
+                double normalizedValue = (value - MinColorMapValue) / (MaxColorMapValue - MinColorMapValue);
+                ret = ValueToColor(normalizedValue * bmapwidth);
             }
 
             return ret;
@@ -4531,8 +4531,7 @@ namespace TrajectoryViewer.ViewModel
             if ((value >= 0) && (value <= bmapwidth))
             {
                 // Convert.ToInt32 rounds half to even, so 250.5 maps to 250 and 251.5 maps to 252.
-                int intVal = Convert.ToInt32(value);
-                return colorArray[intVal];
+                return colorArray[Convert.ToInt32(value)];
             }
             else
             {
